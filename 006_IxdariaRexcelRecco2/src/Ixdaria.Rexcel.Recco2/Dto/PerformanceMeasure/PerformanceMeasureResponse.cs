@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Ixdaria.Rexcel.Recco2.Dto.PerformanceMeasure
+{
+    public class PerformanceMeasureResponse
+    {
+        public IReadOnlyList<MetricResult> Results { get; set; }
+    }
+}

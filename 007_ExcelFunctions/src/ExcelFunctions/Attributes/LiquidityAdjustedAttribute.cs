@@ -1,0 +1,10 @@
+namespace Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes
+{
+    public class LiquidityAdjustedAttribute : ElExcelArgumentAttribute
+    {
+        public LiquidityAdjustedAttribute() : base("LiquidityAdjusted",
+            "Specify whether the risk measure should take into account liquidity risk",
+            optional: true,
+            defaultValue: false.ToString()) { }
+    }
+}

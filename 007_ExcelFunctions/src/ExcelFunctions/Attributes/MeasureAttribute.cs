@@ -1,0 +1,24 @@
+using Ixdaria.Rexcel.Recco2.Extensions;
+
+namespace Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes
+{
+    public class MeasureAttribute : ElExcelArgumentAttribute
+    {
+        public MeasureAttribute(
+            string name = "Measure",
+            string description = "The measure to compute",
+            bool optional = false,
+            string defaultValue = null,
+            string[] allowedValues = null
+        )
+            : base(
+                name,
+                description,
+                optional,
+                defaultValue,
+                allowedValues
+            )
+        {
+        }
+    }
+}

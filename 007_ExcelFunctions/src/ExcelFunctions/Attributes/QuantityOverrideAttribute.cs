@@ -1,0 +1,10 @@
+namespace Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes
+{
+    public class QuantityOverrideAttribute : ElExcelArgumentAttribute
+    {
+        public QuantityOverrideAttribute() : base(
+                "QuantityOverride", "A replacement quantity")
+        {
+        }
+    }
+}

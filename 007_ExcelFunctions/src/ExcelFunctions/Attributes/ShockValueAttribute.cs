@@ -1,0 +1,7 @@
+namespace Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes
+{
+    public class ShockValueAttribute : ElExcelArgumentAttribute
+    {
+        public ShockValueAttribute() : base("ShockValue", "Value of the shock") { }
+    }
+}

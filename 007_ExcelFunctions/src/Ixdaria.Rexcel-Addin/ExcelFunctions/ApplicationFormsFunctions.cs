@@ -1,0 +1,1 @@
+public delegate void OpenStressTestDetailsEventHandler(object sender, string stressTestName);

@@ -1,0 +1,16 @@
+using Ixdaria.Rexcel.Copernic.Ixdaria.Rexcel.Common.Helpers;
+using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes;
+using Ixdaria.Rexcel.Addin.Utils;
+
+namespace Ixdaria.Rexcel.Addin.Parsers
+{
+    public static class MeasureParser
+    {
+        public static string Parse(object measure, ElExcelArgumentAttribute attributeParameter = default)
+        {
+            ExcelUtils.CheckMandatoryParameter(measure, attributeParameter ?? Parameters.Measure);
+
+            return measure.ToString()?.Trim();
+        }
+    }
+}

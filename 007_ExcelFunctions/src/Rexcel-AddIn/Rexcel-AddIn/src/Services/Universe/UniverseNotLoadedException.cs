@@ -1,0 +1,14 @@
+using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes;
+using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes.Parameters;
+
+namespace Ixdaria.Rexcel.Addin.Services.Universe
+{
+	public class UniverseNotLoadedException : AttributeException
+	{
+		public UniverseNotLoadedException()
+			: base("The Universe is not loaded correctly",
+				"Check your API key and click Synchronize button.", Parameters.AssetIds, null)
+		{
+		}
+	}
+}
