@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Ixdaria.Rexcel.Copernic.Ixdaria.Rexcel.Common.Helpers;
 using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes;
 using Ixdaria.Rexcel.Addin.Utils;
 using Ixdaria.Rexcel.Recco2.Dto;
@@ -25,7 +24,7 @@ namespace Ixdaria.Rexcel.Addin.Parsers
                         new List<TaxonItem> { new TaxonItem("0", singleTaxon) }
                     };
                 default:
-                    throw new AttributeException("Taxons parameter is invalid", attribute: Parameters.TaxonsAttribute);
+                    throw new AttributeException("Taxons parameter is invalid", null, Parameters.TaxonsAttribute);
             }
         }
 

@@ -1,4 +1,3 @@
-using Ixdaria.Rexcel.Recco2.Extensions;
 
 namespace Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ixdaria.Rexcel.Copernic.Ixdaria.Rexcel.Common.Helpers;
 using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes;
 using Ixdaria.Rexcel.Addin.Utils;
 using Ixdaria.Rexcel.Common.Asset;

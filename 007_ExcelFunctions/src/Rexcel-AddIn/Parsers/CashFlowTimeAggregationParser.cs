@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Ixdaria.Rexcel.Copernic.Ixdaria.Rexcel.Common.Helpers;
 using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes;
 using Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters;
 using Ixdaria.Rexcel.Addin.Utils;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes;
 using Ixdaria.Rexcel.Addin.Utils;
-using Ixdaria.Rexcel.Copernic.Ixdaria.Rexcel.Common.Helpers;
 
 namespace Ixdaria.Rexcel.Addin.Parsers
 {

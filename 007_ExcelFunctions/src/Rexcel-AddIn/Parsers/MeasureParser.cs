@@ -1,4 +1,3 @@
-using Ixdaria.Rexcel.Copernic.Ixdaria.Rexcel.Common.Helpers;
 using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes;
 using Ixdaria.Rexcel.Addin.Utils;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Ixdaria.Rexcel.Copernic.Ixdaria.Rexcel.Common.Helpers;
 using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes;
 using Ixdaria.Rexcel.Addin.Extensions;
 using Ixdaria.Rexcel.Addin.Services;

@@ -1,5 +1,4 @@
 using System;
-using Ixdaria.Rexcel.Copernic.Ixdaria.Rexcel.Common.Helpers;
 using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes;
 using Ixdaria.Rexcel.Addin.Utils;
 using Ixdaria.Rexcel.Recco2.Enums;

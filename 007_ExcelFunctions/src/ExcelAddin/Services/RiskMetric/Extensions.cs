@@ -108,7 +108,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
                 {
                     throw new AttributeException(
                         $"Position {asset} must have a taxon value for all taxonomies.",
-                        null, TaxonsAttribute, null);
+                        null, ExcelFunctions.Attributes.Parameters.TaxonsAttribute, null);
                 }
 
                 taxonList.Add(taxonItem);
@@ -128,7 +128,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
             if (index >= allTaxons.Count || !CheckNonNullTaxons(allTaxons[index]))
             {
                 throw new AttributeException($"Taxons are missing for position {position.Asset}",
-                    null, TaxonsAttribute, null);
+                    null, ExcelFunctions.Attributes.Parameters.TaxonsAttribute, null);
             }
 
             return allTaxons[index];

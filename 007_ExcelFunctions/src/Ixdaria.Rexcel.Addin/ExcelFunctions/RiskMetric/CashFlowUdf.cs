@@ -1,7 +1,6 @@
 using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes;
 using Ixdaria.Rexcel.Addin.Extensions;
 using Ixdaria.Rexcel.Addin.Utils;
-using Ixdaria.Rexcel.Logging;
 using Ixdaria.Rexcel.Recco2.Enums;
 using ExcelDna.Integration;
 using static Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes.Parameters;
@@ -43,7 +42,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
                     DisplayDates = inputDisplayDates.ToBoolOrDefault(DisplayDates, true),
                     DisplayCashflowType = inputDisplayCashflowType.ToBoolOrDefault(DisplayCashflowType, false),
                     RowDirection = inputRowDirection.ToBoolOrDefault(Parameters.RowDirection, true),
-                    MeasureType = MeasureType.Absolute,
+                    MeasureType = Recco2.Enums.MeasureType.Absolute,
                     AmountScheme = AmountScheme.Quantity
                 };
 

@@ -8,7 +8,6 @@ using Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters;
 using Ixdaria.Rexcel.Addin.Utils;
 using Ixdaria.Rexcel.Common.Asset;
 using Ixdaria.Rexcel.Common.Error;
-using Ixdaria.Rexcel.Logging;
 using Ixdaria.Rexcel.Recco2.Enums;
 using ExcelDna.Integration;
 using static Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes.Parameters;
@@ -75,7 +74,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
                     RiskHorizon = inputRiskHorizon.ToRiskHorizon(),
                     ConfidenceLevel = inputConfidenceLevel.ToConfidenceLevel(),
                     ScenarioType = inputScenarioType.ToScenarioType(),
-                    MeasureType = MeasureType.Relative,
+                    MeasureType = Recco2.Enums.MeasureType.Relative,
                     Annualized = inputAnnualized.ToBoolOrNull(Annualized),
                     AmountScheme = AmountScheme.Weight
                 };
@@ -155,7 +154,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
                 CalculationLevel = CalculationLevel.Positions,
                 Resources = assets,
                 Currency = currency,
-                MeasureType = MeasureType.Absolute,
+                MeasureType = Recco2.Enums.MeasureType.Absolute,
                 AmountScheme = AmountScheme.Quantity
             };
 

@@ -5,7 +5,6 @@ using Ixdaria.Rexcel.Addin.Services.Universe;
 using Ixdaria.Rexcel.Common.Asset;
 using Ixdaria.Rexcel.Common.Error;
 using Ixdaria.Rexcel.Recco2.Dto;
-using Ixdaria.Rexcel.Recco2.Dto.CurrentMeasure.CurrentMeasureResponse;
 using Ixdaria.Rexcel.Recco2.Enums;
 using ExcelDna.Integration;
 using System;
@@ -26,7 +25,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
 		public static object[,] BuildTaxonsOutput(IEnumerable<MetricResultTaxons> results, Portfolio portfolio, bool showAggregatedWeights = false)
 		{
 			var outputForAllTaxonomies = results.Select(taxonsResults =>
-				taxonsResults.Results.Where(result => result.Type.Equals(MetricResultTaxonsType.Value))
+				taxonsResults.Results.Where(result => result.Type.Equals(MetricResultTaxonsType.Taxon))
 					.Select((result) => {
 						var taxonResult = new List<object> {result.Key, ExtractMetricValue(result)};
 						if (showAggregatedWeights)

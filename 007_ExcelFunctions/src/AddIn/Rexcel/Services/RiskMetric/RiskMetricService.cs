@@ -33,7 +33,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
         public async Task<object[]> GetRiskMeasure(RiskMeasureParameters parameters, bool forceSyncCall = false)
         {
             var riskMeasureResponses = await _recco2Client.GetRiskMeasure(
-                measureType: parameters.Measure,
+                measure: parameters.Measure,
                 calculationLevel: parameters.CalculationLevel,
                 requests: parameters.ToRiskMeasureRequests(),
                 forceSyncCall
@@ -42,7 +42,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
             return MetricOutputBuilder.BuildOutput(
                 calculationLevel: parameters.CalculationLevel,
                 resources: parameters.Resources,
-                metricResults: riskMeasureResponses.AggregateResults(r => r.Results)
+                results: riskMeasureResponses.AggregateResults(r => r.Results)
             );
         }
 
@@ -51,94 +51,94 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
             var riskMeasureTaxonRequest = parameters.ToRiskMeasureTaxonsRequest();
 
             var response = await _recco2Client.GetRiskMeasureTaxons(
-                measureType: parameters.Measure,
+                measure: parameters.Measure,
                 calculationLevel: parameters.CalculationLevel,
                 request: riskMeasureTaxonRequest
             );
 
             return MetricOutputBuilder.BuildTaxonsOutput(
-                responseResults: response.Results,
+                results: response.Results,
                 portfolio: riskMeasureTaxonRequest.Portfolio,
-                shouldDisplayAggregatedWeightsForIssuerNLIs: parameters.ShowAggregatedWeights.GetValueOrDefault()
+                showAggregatedWeights: parameters.ShowAggregatedWeights.GetValueOrDefault()
             );
         }
 
         public async Task<object[]> GetAssetMeasure(AssetMeasureParameters parameters)
         {
             var assetMeasureResponses = await _recco2Client.GetAssetMeasure(
-                assetMeasureType: parameters.AssetMeasureType,
+                measure: parameters.AssetMeasureType,
                 requests: parameters.ToAssetMeasureRequests()
             );
             
             return MetricOutputBuilder.BuildPositionsOutput(
                 resources: parameters.Resources,
-                metricResults: assetMeasureResponses.AggregateResults(r => r.Results),
-                displayAmount: true
+                results: assetMeasureResponses.AggregateResults(r => r.Results),
+                assetNameAsKey: true
             );
         }
 
         public async Task<object[]> GetCurrentMeasure(CurrentMeasureParameters parameters, bool forceSyncCall = false)
         {
             var currentMeasureResponses = await _recco2Client.GetCurrentMeasure(
-                measureType: parameters.Measure,
+                measure: parameters.Measure,
                 calculationLevel: parameters.CalculationLevel,
-                requests: parameters.ToCurrentMeasureRequests(),
+                request: parameters.ToCurrentMeasureRequests(),
                 forceSyncCall
             );
 
             return MetricOutputBuilder.BuildOutput(
                 calculationLevel: parameters.CalculationLevel,
                 resources: parameters.Resources,
-                metricResults: currentMeasureResponses.AggregateResults(r => r.Results)
+                results: currentMeasureResponses.AggregateResults(r => r.Results)
             );
         }
 
         public async Task<object[]> GetStressScenario(StressScenarioListParameters listParameters)
         {
             var stressScenarioResponses = await _recco2Client.GetStressScenario(
-                measureType: listParameters.Measure,
+                measure: listParameters.Measure,
                 calculationLevel: listParameters.CalculationLevel,
-                requests: listParameters.ToStressScenarioRequests()
+                request: listParameters.ToStressScenarioRequests()
             );
 
             return StressScenarioOutputBuilder.BuildOutput(
                 scenarioId: listParameters.ScenarioId.ToString(),
                 calculationLevel: listParameters.CalculationLevel,
                 resources: listParameters.Resources,
-                metricResults: stressScenarioResponses.AggregateResults(r => r.Results),
-                displayFlag: StressScenarioOutputBuilder.OutputFlag.ScenarioId
+                results: stressScenarioResponses.AggregateResults(r => r.Results),
+                outputFlag: StressScenarioOutputBuilder.OutputFlag.ScenarioId
             );
         }
 
         public async Task<object[]> GetScenarioDistribution(StressScenarioFilterParameters filterParameters)
         {
             var stressScenarioResponses = await _recco2Client.GetScenarioDistribution(
-                measureType: filterParameters.Measure,
+                measure: filterParameters.Measure,
                 calculationLevel: filterParameters.CalculationLevel,
-                requests: filterParameters.ToStressScenarioRequests()
+                request: filterParameters.ToStressScenarioRequests()
             );
 
             return StressScenarioOutputBuilder.BuildOutput(
                 scenarioId: null,
                 calculationLevel: filterParameters.CalculationLevel,
                 resources: filterParameters.Resources,
-                metricResults: stressScenarioResponses.AggregateResults(r => r.Results),
-                displayFlag: StressScenarioOutputBuilder.OutputFlag.ScenarioType
+                results: stressScenarioResponses.AggregateResults(r => r.Results),
+                outputFlag: StressScenarioOutputBuilder.OutputFlag.ScenarioType
             );
         }
 
         public async Task<object[]> GetStressDriver(StressDriverListParameters listParameters)
         {
             var stressDriverResponses = await _recco2Client.GetStressDriver(
-                measureType: listParameters.Measure,
+                measure: listParameters.Measure,
                 calculationLevel: listParameters.CalculationLevel,
-                requests: listParameters.ToStressDriverRequests()
+                request: listParameters.ToStressDriverRequests()
             );
 
             return MetricOutputBuilder.BuildOutput(
                 calculationLevel: listParameters.CalculationLevel,
                 resources: listParameters.Resources,
-                metricResults: stressDriverResponses.AggregateResults(r => r.Results).Select(result => new MetricResult
+                results: stressDriverResponses.AggregateResults(r => r.Results).Select(result => new MetricResult
                 {
                     Key = result.Key,
                     Status = result.Status,
@@ -150,13 +150,13 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
         public async Task<object[]> GetPrc(PrcParameters parameters)
         {
             var classificationResponses = await _recco2Client.GetPrc(
-                requests: parameters.ToPrcRequests()
+                request: parameters.ToPrcRequests()
             );
 
             return MetricOutputBuilder.BuildPositionsOutput(
                 resources: parameters.Resources,
-                metricResults: classificationResponses.AggregateResults(r => r.Results),
-                displayAmount: false
+                results: classificationResponses.AggregateResults(r => r.Results),
+                assetNameAsKey: false
             );
         }
 
@@ -168,7 +168,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
 
             return MetricOutputBuilder.BuildPortfolioOutput(
                 resources: parameters.Resources,
-                metricResults: classificationResponse.Results
+                results: classificationResponse.Results
             );
         }
 
@@ -181,8 +181,8 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
 
             return MetricOutputBuilder.BuildPositionsOutput(
                 resources: new List<Common.Asset.AssetResource>{parameters.Asset},
-                metricResults: riskMeasureResponse.Results,
-                displayAmount: false
+                results: riskMeasureResponse.Results,
+                assetNameAsKey: false
             );
         }
         
@@ -196,7 +196,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
 
             return MetricOutputBuilder.BuildPortfolioOutput(
                 resources: parameters.Resources,
-                metricResults: benchmarkMeasureResponse.Results
+                results: benchmarkMeasureResponse.Results
             );
         }
 
@@ -225,7 +225,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
         public async Task<object[]> GetPerformanceMeasure(PerformanceMeasureParameters parameters, bool forceSyncCall = false)
         {
             var performanceMeasureResponses = await _recco2Client.GetPerformanceMeasure(
-                measureType: parameters.Measure,
+                measure: parameters.Measure,
                 calculationLevel: parameters.CalculationLevel,
                 requests: parameters.ToPerformanceMeasureRequests(),
                 forceSyncCall
@@ -234,7 +234,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
             return MetricOutputBuilder.BuildOutput(
                 calculationLevel: parameters.CalculationLevel,
                 resources: parameters.Resources,
-                metricResults: performanceMeasureResponses.AggregateResults(r => r.Results)
+                results: performanceMeasureResponses.AggregateResults(r => r.Results)
             );
         }
 
@@ -248,7 +248,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
             return BacktestOutputBuilder.BuildOutput(
                 calculationLevel: parameters.CalculationLevel,
                 resources: parameters.Resources,
-                metricResults: responses.AggregateResults(r => r.Results)
+                results: responses.AggregateResults(r => r.Results)
             );
         }
 
@@ -262,14 +262,14 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
             return MetricOutputBuilder.BuildOutput(
                 calculationLevel: parameters.CalculationLevel,
                 resources: parameters.Resources,
-                metricResults: responses.AggregateResults(r => r.GetMetricResults())
+                results: responses.AggregateResults(r => r.GetMetricResults())
             );
         }
 
         public async Task<object[][]> GetCashFlow(CashFlowParameters parameters)
         {
             var responses = await _recco2Client.GetCashFlow(
-                measureType: parameters.Measure,
+                measure: parameters.Measure,
                 calculationLevel: parameters.CalculationLevel,
                 requests: parameters.ToCashFlowRequest()
             );

@@ -41,7 +41,7 @@ namespace Ixdaria.Rexcel.Addin.Utils
 			}
 
 			var logFullName = rollingFileAppenders[0].File;
-			var logDir = logFullName.Substring(0, logFullName.LastIndexOf("\\", StringComparison.Ordinal));
+			var logDir = _fileSystem.Path.GetDirectoryName(logFullName);
 
 			var files = _fileSystem.Directory.GetFiles(logDir)
 				.Select(fileName => _fileSystem.FileInfo.FromFileName(fileName))

@@ -4,7 +4,7 @@ using System.Linq;
 using Ixdaria.Rexcel.Addin.Services.Universe;
 using Ixdaria.Rexcel.Common.Asset;
 using Ixdaria.Rexcel.Common.Error;
-using Ixdaria.Rexcel.Recco2.Dto.RealizedMeasures.BacktestResponse;
+using static Ixdaria.Rexcel.Recco2.Dto.RealizedMeasures.BacktestResponse;
 using Ixdaria.Rexcel.Recco2.Enums;
 using ExcelDna.Integration;
 

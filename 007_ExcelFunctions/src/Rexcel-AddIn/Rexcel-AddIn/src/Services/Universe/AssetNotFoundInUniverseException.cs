@@ -1,5 +1,4 @@
 using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes;
-using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes.Parameters;
 
 namespace Ixdaria.Rexcel.Addin.Services.Universe
 {

@@ -5,7 +5,6 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
     using System;
     using System.Collections.Generic;
     using Common.Error;
-    using Extensions;
     using Recco2.Dto;
     using Recco2.Dto.CashFlow;
 

@@ -1,6 +1,5 @@
 namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
 {
-    using Extensions;
     using Recco2.Dto;
     using Recco2.Dto.Classification;
 

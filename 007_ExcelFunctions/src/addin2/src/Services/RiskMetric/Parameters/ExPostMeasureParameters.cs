@@ -5,7 +5,6 @@ using Ixdaria.Rexcel.Recco2.Enums;
 
 namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
 {
-    using Extensions;
     using ExPostMeasureContext = Recco2.Dto.RealizedMeasures.ExPostMeasureRequest.ExPostMeasureContext;
     using ExPostMeasureContextDates = Recco2.Dto.RealizedMeasures.ExPostMeasureRequest.ExPostMeasureContextDates;
     using ExPostMeasureContextEntry = Recco2.Dto.RealizedMeasures.ExPostMeasureRequest.ExPostMeasureContextEntry;

@@ -3,7 +3,6 @@ using Ixdaria.Rexcel.Common.Error;
 namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
 {
     using System.Collections.Generic;
-    using Extensions;
     using Recco2.Dto;
     using Recco2.Dto.PerformanceMeasure;
 

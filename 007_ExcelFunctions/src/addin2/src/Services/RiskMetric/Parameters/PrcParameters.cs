@@ -1,7 +1,6 @@
 namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
 {
     using System.Collections.Generic;
-    using Extensions;
     using Recco2.Dto;
     using Recco2.Dto.Classification;
 

@@ -3,7 +3,6 @@ using Ixdaria.Rexcel.Addin.Models;
 
 namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
 {
-    using Extensions;
     using Recco2.Dto;
     using Recco2.Dto.RiskFactorsExposures;
 

@@ -4,7 +4,6 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
 	using Ixdaria.Rexcel.Common.Asset;
 	using Ixdaria.Rexcel.Common.Error;
 	using Ixdaria.Rexcel.Recco2.Enums;
-	using Extensions;
 	using Recco2.Dto;
 	using Recco2.Dto.RiskMeasure;
 

@@ -7,7 +7,6 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
 	using System.Collections.Generic;
 	using Common.Error;
 	using Ixdaria.Rexcel.Addin.Services.Universe;
-	using Extensions;
 	using Recco2.Dto;
 	using Recco2.Dto.RiskMeasure;
 

@@ -2,7 +2,6 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
 {
     using System.Collections.Generic;
     using Common.Error;
-    using Extensions;
     using Recco2.Dto;
     using Recco2.Dto.StressScenario;
     using Recco2.Enums;
