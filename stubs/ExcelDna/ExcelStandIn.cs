@@ -63,13 +63,14 @@ namespace ExcelDna.Integration
                 var assembly = Assembly.LoadFrom(Path.Combine(folder, (string)library.Attribute("Path")));
                 var types = assembly.GetExportedTypes().Where(t => !t.ContainsGenericParameters).ToList();
                 Register(types, string.Equals((string)library.Attribute("ExplicitExports"), "true", StringComparison.OrdinalIgnoreCase));
-                OnExcel(() =>
+                // As Excel-DNA does, a failing AutoOpen or ribbon is logged (here to stderr) and loading goes on.
+                foreach (var type in assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && typeof(IExcelAddIn).IsAssignableFrom(t)))
                 {
-                    foreach (var type in assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && typeof(IExcelAddIn).IsAssignableFrom(t)))
-                    {
-                        ((IExcelAddIn)Activator.CreateInstance(type, true)).AutoOpen();
-                    }
-                    foreach (var type in types.Where(t => !t.IsAbstract && typeof(ExcelRibbon).IsAssignableFrom(t)))
+                    LogFailure("AutoOpen of " + type, () => ((IExcelAddIn)Activator.CreateInstance(type, true)).AutoOpen());
+                }
+                foreach (var type in types.Where(t => !t.IsAbstract && typeof(ExcelRibbon).IsAssignableFrom(t)))
+                {
+                    LogFailure("Loading the ribbon " + type, () =>
                     {
                         var ribbon = (ExcelRibbon)Activator.CreateInstance(type);
                         ribbon.DnaCustomUI = customUI;
@@ -78,8 +79,8 @@ namespace ExcelDna.Integration
                         {
                             LoadRibbon(ribbon, XElement.Parse(xml));
                         }
-                    }
-                });
+                    });
+                }
             }
         }
 
@@ -306,6 +307,8 @@ namespace ExcelDna.Integration
             {
                 try
                 {
+                    // Excel's main thread has no WinForms synchronization context: add-in code that blocks on a task there must not deadlock
+                    WindowsFormsSynchronizationContext.AutoInstall = false;
                     var window = new Control();
                     window.CreateControl();
                     _ = window.Handle;
@@ -342,6 +345,18 @@ namespace ExcelDna.Integration
                 {
                     Functions[attribute?.Name ?? method.Name] = method;
                 }
+            }
+        }
+
+        private static void LogFailure(string what, Action work)
+        {
+            try
+            {
+                OnExcel(work);
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(what + " failed: " + (e is TargetInvocationException ? e.InnerException : e));
             }
         }
 

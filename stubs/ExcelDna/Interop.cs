@@ -38,6 +38,7 @@ namespace Microsoft.Office.Interop.Excel
         public event AppEvents_SheetChangeEventHandler SheetChange;
 
         public int Hwnd { get; }
+        public string Version => "16.0";
         public Workbooks Workbooks { get; }
         public Workbook ActiveWorkbook { get; internal set; }
         public dynamic ActiveSheet => ActiveWorkbook?.ActiveWorksheet;

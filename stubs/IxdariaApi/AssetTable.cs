@@ -1,7 +1,9 @@
 // Stand-in for the Ixdaria asset master data: the small asset table of data/assets.json.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 
 namespace IxdariaApi
@@ -10,21 +12,40 @@ namespace IxdariaApi
     /// Rows of data/assets.json keyed by id ("isin/…", "figi/…", "cash/…"). Fields: id, name, assetClass
     /// (equity|bond|cash|commodity), currency.id, price (own currency; bonds per 100 nominal, cash 1), volatility
     /// (annual), liquidityHorizon (days); equities and bonds: sector, country; bonds: coupon (annual rate),
-    /// couponFrequency (per year), maturity (yyyy-MM-dd); cash and metals: usdRate (USD value of one unit).
+    /// couponFrequency (per year), maturity (yyyy-MM-dd); cash and metals: usdRate (USD value of one unit); optional
+    /// history (month-end prices from historyStart, the last one the current price; absent = flat at price).
+    /// Top level: mainUniverse, historyStart, prcMethodologies, prgMethodologies (the recco/v2 DTO shapes).
     /// </summary>
     public partial class AssetTable
     {
         private static readonly string[] Prefixes = { "isin", "figi", "cash" };
 
+        // an ISIN, a FIGI, an ISO currency or metal code
+        private static readonly Dictionary<string, string> CodeFormats = new Dictionary<string, string>
+        {
+            ["isin"] = "^[A-Z]{2}[A-Z0-9]{9}[0-9]$", ["figi"] = "^BBG[A-Z0-9]{9}$", ["cash"] = "^[A-Z]{3}$"
+        };
+
         private readonly Dictionary<string, JObject> _assets;
 
         public IReadOnlyList<string> MainUniverse { get; }
+
+        public JArray PrcMethodologies { get; }
+
+        public JArray PrgMethodologies { get; }
+
+        /// <summary>Month-end dates of the history: historyStart and the 12 months after it.</summary>
+        public IReadOnlyList<DateTime> HistoryDates { get; }
 
         public AssetTable(string path)
         {
             var data = JObject.Parse(File.ReadAllText(path));
             _assets = data["assets"].Cast<JObject>().ToDictionary(asset => (string)asset["id"]);
             MainUniverse = data["mainUniverse"].Values<string>().ToList();
+            PrcMethodologies = (JArray)data["prcMethodologies"];
+            PrgMethodologies = (JArray)data["prgMethodologies"];
+            var start = (DateTime)data["historyStart"];
+            HistoryDates = Enumerable.Range(0, 13).Select(month => start.AddMonths(month)).ToList();
         }
 
         public IEnumerable<JObject> All => _assets.Values;
@@ -39,8 +60,13 @@ namespace IxdariaApi
             }
 
             var prefix = id.Substring(0, slash).Trim().ToLowerInvariant();
-            return Prefixes.Contains(prefix) ? prefix + "/" + id.Substring(slash + 1).Trim().ToUpperInvariant() : null;
+            var code = id.Substring(slash + 1).Trim().ToUpperInvariant();
+            return Prefixes.Contains(prefix) && Regex.IsMatch(code, CodeFormats[prefix]) ? prefix + "/" + code : null;
         }
+
+        /// <summary>The asset's prices (own currency) at <see cref="HistoryDates"/>.</summary>
+        public static IReadOnlyList<double> History(JObject asset) =>
+            asset["history"]?.Values<double>().ToList() ?? Enumerable.Repeat((double)asset["price"], 13).ToList();
 
         /// <summary>The asset row, or null for a malformed or unknown id.</summary>
         public JObject Find(string id)
