@@ -51,7 +51,7 @@ namespace IxdariaApi
                 }
                 catch (ReccoException e)
                 {
-                    return ApiResponse.Json(e.Status, new { title = "Bad Request", status = e.Status, detail = e.Message, message = e.Message });
+                    return ApiResponse.Json(e.Status, new { title = e.Status == 404 ? "Not Found" : "Bad Request", status = e.Status, detail = e.Message, message = e.Message });
                 }
             });
         }
@@ -77,8 +77,8 @@ namespace IxdariaApi
             return Output(new JArray(taxonomies.Select(taxonomy =>
             {
                 var positions = book.Lines.Select(line => Keyed(line.Key, line.Asset == null ? NotFound() : Value(risk.Position(line)), "Position"));
-                var taxons = book.Lines.Select(line => TaxonOf(line, taxonomy)).Where(taxon => taxon != null)
-                    .SelectMany(taxon => taxon.Split('/').Select((part, i) => string.Join("/", taxon.Split('/').Take(i + 1)))).Distinct()
+                var taxons = book.Lines.Select(line => TaxonOf(line, taxonomy)?.Split('/')).Where(parts => parts != null)
+                    .SelectMany(parts => parts.Select((part, i) => string.Join("/", parts.Take(i + 1)))).Distinct()
                     .Select(taxon =>
                     {
                         var under = book.Lines.Where(line => TaxonOf(line, taxonomy) is string t && (t == taxon || t.StartsWith(taxon + "/"))).ToList();
@@ -105,8 +105,8 @@ namespace IxdariaApi
         private JToken AssetMeasures(ApiRequest request, JToken body)
         {
             var measure = request.Param(1);
-            var known = new[] { "ytm", "ytc", "ytp", "current-yield", "expected-time-to-maturity", "autocall-on-next-observation", "no-autocall", "barrier-hit" };
-            if (!known.Contains(measure))
+            var structured = new[] { "autocall-on-next-observation", "no-autocall", "barrier-hit" };
+            if (!structured.Concat(new[] { "ytm", "ytc", "ytp", "current-yield", "expected-time-to-maturity" }).Contains(measure))
             {
                 throw Bad($"Unknown asset measure {measure}");
             }
@@ -114,7 +114,7 @@ namespace IxdariaApi
             return Output(new JArray(body["assets"].Select(item => (string)item["asset"]).Select(id =>
             {
                 var asset = Assets.Find(id);
-                if (asset == null || (string)asset["assetClass"] != "bond" || measure == "autocall-on-next-observation" || measure == "no-autocall" || measure == "barrier-hit")
+                if (asset == null || (string)asset["assetClass"] != "bond" || structured.Contains(measure))
                 {
                     return Keyed(id, asset == null ? NotFound() : Unavailable(measure, asset));
                 }
@@ -321,7 +321,7 @@ namespace IxdariaApi
             }));
         }
 
-        // Per position (positions granularity only): a bond → one risk-free zero-coupon bond per remaining flow
+        // Per position (positions granularity only): a bond (all table bonds are government) → one risk-free zero-coupon bond per payment day
         // (its currency, timeToMaturity in years, value = amount × flow × (1 + y/f)^(−f·t) × rate at the bond's ytm);
         // equity and commodity → one underlying (spot = v, volatility 0: no optionality); cash → cash {currency, v}.
         // cash is {book currency, 0} for the others; value = v.
@@ -340,10 +340,10 @@ namespace IxdariaApi
                     var today = DateTime.Today;
                     var f = (int)asset["couponFrequency"];
                     var y = Yield(asset, today, (double)asset["price"] + Accrued(asset, today));
-                    result["riskFreeZCBonds"] = new JArray(Flows(asset, today).Select(flow => new JObject
+                    result["riskFreeZCBonds"] = new JArray(Flows(asset, today).GroupBy(flow => flow.Date).Select(g => new JObject
                     {
-                        ["currency"] = (string)asset["currency"]["id"], ["timeToMaturity"] = Years(today, flow.Date),
-                        ["value"] = line.Amount * flow.Amount * Math.Pow(1 + y / f, -f * Years(today, flow.Date)) * line.Fx
+                        ["currency"] = (string)asset["currency"]["id"], ["timeToMaturity"] = Years(today, g.Key),
+                        ["value"] = line.Amount * g.Sum(flow => flow.Amount) * Math.Pow(1 + y / f, -f * Years(today, g.Key)) * line.Fx
                     }));
                 }
                 else if (kind != "cash")
