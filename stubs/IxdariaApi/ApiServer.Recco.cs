@@ -4,7 +4,8 @@
 // usdRate(cash/a) / usdRate(cash/b), into the request currency ("local": the asset's own at positions granularity,
 // the first known asset's otherwise). measureType defaults to relative. Unknown asset: that result has status 404
 // "The asset was not found" in a 200 answer; a portfolio result with unknown assets has status 206. A request a
-// route cannot serve gets 400 (404 for an unknown scenario or stress driver) with {"detail", "message"}.
+// route cannot serve gets 400 (404 for an unknown scenario or stress driver) with {"detail", "message"}, so does a
+// positions-granularity request with more than 100 positions (the API's limit per request; not for taxons).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -322,7 +323,7 @@ namespace IxdariaApi
         }
 
         // Per position (positions granularity only): a bond (all table bonds are government) → one risk-free zero-coupon bond per payment day
-        // (its currency, timeToMaturity in years, value = amount × flow × (1 + y/f)^(−f·t) × rate at the bond's ytm);
+        // (its currency, timeToMaturity in years, value = v/price × flow × (1 + y/f)^(−f·t) at the bond's ytm);
         // equity and commodity → one underlying (spot = v, volatility 0: no optionality); cash → cash {currency, v}.
         // cash is {book currency, 0} for the others; value = v.
         private JToken RiskFactorsExposures(ApiRequest request, JToken body)
@@ -343,7 +344,7 @@ namespace IxdariaApi
                     result["riskFreeZCBonds"] = new JArray(Flows(asset, today).GroupBy(flow => flow.Date).Select(g => new JObject
                     {
                         ["currency"] = (string)asset["currency"]["id"], ["timeToMaturity"] = Years(today, g.Key),
-                        ["value"] = line.Amount * g.Sum(flow => flow.Amount) * Math.Pow(1 + y / f, -f * Years(today, g.Key)) * line.Fx
+                        ["value"] = line.Value / (double)asset["price"] * g.Sum(flow => flow.Amount) * Math.Pow(1 + y / f, -f * Years(today, g.Key))
                     }));
                 }
                 else if (kind != "cash")
@@ -624,6 +625,11 @@ namespace IxdariaApi
         /// "portfolio" result over the known positions, 206 listing the unknown ones, 404 when none is known.</summary>
         private static JArray Results(Book book, string level, Func<Line, JObject> position, Func<List<Line>, JObject> portfolio)
         {
+            if (level == "positions" && book.Lines.Count > 100)
+            {
+                throw Bad("At most 100 positions can be computed per request at positions granularity");
+            }
+
             if (level != "portfolio")
             {
                 return new JArray(book.Lines.Select(line => Keyed(line.Key, line.Asset == null ? NotFound() : position(line))));

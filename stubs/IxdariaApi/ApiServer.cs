@@ -41,6 +41,13 @@ namespace IxdariaApi
 
         internal string DefaultUser => (string)AddinData["user"]["username"];
 
+        /// <summary>The user's synchronization mode answered at /addin/v1/synchronization/mode (addin.json "hasAutoSync" at start).</summary>
+        public bool HasAutoSync
+        {
+            get => (bool)AddinData["hasAutoSync"];
+            set => AddinData["hasAutoSync"] = value;
+        }
+
         public ApiServer(int port, string apiKey, string jwt = null)
         {
             Url = "http://127.0.0.1:" + port;

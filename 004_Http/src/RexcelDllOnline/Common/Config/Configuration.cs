@@ -90,6 +90,8 @@ namespace Ixdaria.Rexcel.Common.Config
 
         public void SetUniverseLimiterEnabled(bool enabled) => Set(ConfigurationName.UniverseLimiterEnabled, enabled);
 
+        public List<string> GetRecentStressTests() => Get<List<string>>(ConfigurationName.RecentStressTests) ?? new List<string>();
+
         public void SetRecentStressTests(List<string> recentStressTests) => Set(ConfigurationName.RecentStressTests, recentStressTests);
 
         /// <summary>CSV file (AssetId,ProxyId per line) mapping assets to the proxies used in their place.</summary>

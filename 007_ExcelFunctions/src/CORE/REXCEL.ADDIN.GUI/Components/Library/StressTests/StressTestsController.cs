@@ -24,6 +24,22 @@ namespace Ixdaria.Rexcel.Addin.Gui.Components.Library.StressTests
     private readonly List<ScenarioExtractor> _scenarioIdExtractors;
     private List<int> _scenarioIdsCache = null;
 
+    public StressTestsController(IStressTestsView stressTestsView, StressTestsService stressTestsService, RecentList recentStressTests)
+    {
+      _stressTestsView = stressTestsView;
+      _stressTestsService = stressTestsService;
+      _recentStressTests = recentStressTests;
+      _scenarioGroupLabels = new Dictionary<string, ScenarioGroup>
+      {
+        { StressScenarioType.Historical.Name, new ScenarioGroup { DisplayName = "Historical scenarios" } },
+        { StressScenarioType.Propagated.Name, new ScenarioGroup { DisplayName = "Propagated scenarios" } },
+        { StressScenarioType.Simple.Name, new ScenarioGroup { DisplayName = "Simple scenarios" } }
+      };
+      _scenarioIdExtractors = new List<ScenarioExtractor> { new SimpleIntExtractor(), new StressScenarioFormulaExtractor(), new ScenarioPnlFormulaExtractor() };
+      _stressTestsView.StressTestDetailsOpened += OnStressTestDetailsOpened;
+      ((Application)ExcelDna.Integration.ExcelDnaUtil.Application).SheetSelectionChange += OnSelectionChange;
+    }
+
     private void OnStressTestDetailsOpened(object sender, string stressTestName)
     {
       _recentStressTests.AddEntry(stressTestName);
