@@ -14,23 +14,11 @@ namespace Auth0.AuthenticationApi
 
         private readonly string _baseUrl;
 
+        /// <summary>https://{domain}, as Auth0 does; http:// for 127.0.0.1 and localhost (any port), where the API stand-in serves.</summary>
         public AuthenticationApiClient(string domain)
         {
-            _baseUrl = BaseUrl(domain);
-        }
-
-        // A domain with a scheme is used as is; 127.0.0.1 and localhost (any port) get http:// (the API stand-in);
-        // every other domain gets https://, as Auth0 does.
-        private static string BaseUrl(string domain)
-        {
-            var trimmed = domain.TrimEnd('/');
-            if (trimmed.Contains("://"))
-            {
-                return trimmed;
-            }
-
-            var host = trimmed.Split(':')[0];
-            return (host == "127.0.0.1" || host == "localhost" ? "http://" : "https://") + trimmed;
+            var host = domain.Split(':')[0];
+            _baseUrl = (host == "127.0.0.1" || host == "localhost" ? "http://" : "https://") + domain;
         }
 
         public Task<AccessTokenResponse> GetTokenAsync(AuthorizationCodeTokenRequest request)

@@ -24,22 +24,16 @@ namespace ExcelDna.Integration.CustomUI
     public interface IRibbonUI
     {
         void Invalidate();
-        void InvalidateControl(string controlId);
     }
 
+    /// <summary>The control passed to a callback; the add-in reads nothing from it.</summary>
     public interface IRibbonControl
     {
-        string Id { get; }
-        string Tag { get; }
     }
 
     public enum MsoCTPDockPosition
     {
-        msoCTPDockPositionLeft = 0,
-        msoCTPDockPositionTop = 1,
-        msoCTPDockPositionRight = 2,
-        msoCTPDockPositionBottom = 3,
-        msoCTPDockPositionFloating = 4
+        msoCTPDockPositionRight = 2
     }
 
     public class CustomTaskPane
@@ -49,7 +43,6 @@ namespace ExcelDna.Integration.CustomUI
 
         internal CustomTaskPane(Type userControlType, string title)
         {
-            Title = title;
             ExcelStandIn.OnUi(() =>
             {
                 _content = (Control)Activator.CreateInstance(userControlType);
@@ -65,7 +58,6 @@ namespace ExcelDna.Integration.CustomUI
             });
         }
 
-        public string Title { get; }
         public object ContentControl => _content;
         public MsoCTPDockPosition DockPosition { get; set; }
 
@@ -83,11 +75,7 @@ namespace ExcelDna.Integration.CustomUI
 
         public void Delete()
         {
-            ExcelStandIn.OnUi(() =>
-            {
-                _form.Dispose();
-                return true;
-            });
+            ExcelStandIn.OnUi(() => _form.Dispose());
         }
     }
 
@@ -102,18 +90,15 @@ namespace ExcelDna.Integration.CustomUI
 
 namespace ExcelDna.IntelliSense
 {
+    /// <summary>Excel-DNA shows function tooltips in Excel's formula bar; the stand-in has no formula bar, so there is nothing to install.</summary>
     public static class IntelliSenseServer
     {
-        public static bool IsInstalled { get; private set; }
-
         public static void Install()
         {
-            IsInstalled = true;
         }
 
         public static void Uninstall()
         {
-            IsInstalled = false;
         }
     }
 }

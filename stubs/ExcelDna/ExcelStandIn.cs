@@ -62,7 +62,7 @@ namespace ExcelDna.Integration
             {
                 var assembly = Assembly.LoadFrom(Path.Combine(folder, (string)library.Attribute("Path")));
                 var types = assembly.GetExportedTypes().Where(t => !t.ContainsGenericParameters).ToList();
-                Register(types, string.Equals((string)library.Attribute("ExplicitExports"), "true", StringComparison.OrdinalIgnoreCase));
+                Register(types);
                 // As Excel-DNA does, a failing AutoOpen or ribbon is logged (here to stderr) and loading goes on.
                 foreach (var type in assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && typeof(IExcelAddIn).IsAssignableFrom(t)))
                 {
@@ -115,7 +115,7 @@ namespace ExcelDna.Integration
 
         public static void Calculate()
         {
-            App.Calculate();
+            App.CalculateFullRebuild();
         }
 
         /// <summary>Waits until no ExcelAsyncUtil work is running and the recalculations it triggered are done.</summary>
@@ -181,7 +181,7 @@ namespace ExcelDna.Integration
             switch (value)
             {
                 case ExcelError error:
-                    return ErrorTexts.TryGetValue(error, out var text) ? text : "#VALUE!";
+                    return error == ExcelError.ExcelErrorNA ? "#N/A" : error == ExcelError.ExcelErrorName ? "#NAME?" : "#VALUE!";
                 case bool b:
                     return b ? "TRUE" : "FALSE";
                 case ExcelEmpty _:
@@ -191,13 +191,6 @@ namespace ExcelDna.Integration
                     return Convert.ToString(value, CultureInfo.InvariantCulture);
             }
         }
-
-        private static readonly Dictionary<ExcelError, string> ErrorTexts = new Dictionary<ExcelError, string>
-        {
-            { ExcelError.ExcelErrorNull, "#NULL!" }, { ExcelError.ExcelErrorDiv0, "#DIV/0!" }, { ExcelError.ExcelErrorValue, "#VALUE!" },
-            { ExcelError.ExcelErrorRef, "#REF!" }, { ExcelError.ExcelErrorName, "#NAME?" }, { ExcelError.ExcelErrorNum, "#NUM!" },
-            { ExcelError.ExcelErrorNA, "#N/A" }, { ExcelError.ExcelErrorGettingData, "#GETTING_DATA" }
-        };
 
         internal static MethodInfo FindFunction(string name)
         {
@@ -330,12 +323,12 @@ namespace ExcelDna.Integration
         }
 
         // Excel-DNA registers public static methods of public types: under the ExcelFunction name, else the method name.
-        private static void Register(IEnumerable<Type> types, bool explicitExports)
+        private static void Register(IEnumerable<Type> types)
         {
             foreach (var method in types.SelectMany(t => t.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly)))
             {
                 var attribute = method.GetCustomAttribute<ExcelFunctionAttribute>();
-                if (method.IsSpecialName || method.IsGenericMethodDefinition || (explicitExports && attribute == null)
+                if (method.IsSpecialName || method.IsGenericMethodDefinition
                     || !(method.ReturnType == typeof(void) || Formula.SupportedTypes.Contains(method.ReturnType))
                     || !method.GetParameters().All(p => Formula.SupportedTypes.Contains(p.ParameterType)))
                 {
@@ -407,7 +400,6 @@ namespace ExcelDna.Integration
             public XElement Element { get; }
             public Dictionary<string, object> States { get; } = new Dictionary<string, object>();
             public string Id => (string)Element.Attribute("id");
-            public string Tag => (string)Element.Attribute("tag");
         }
 
         private class RibbonUI : IRibbonUI
@@ -417,11 +409,6 @@ namespace ExcelDna.Integration
             public void Invalidate()
             {
                 Controls.ForEach(c => c.States.Clear());
-            }
-
-            public void InvalidateControl(string controlId)
-            {
-                Controls.Where(c => c.Id == controlId).ToList().ForEach(c => c.States.Clear());
             }
         }
     }

@@ -2,7 +2,6 @@
 // backed by the in-memory Excel of ExcelStandIn.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -10,14 +9,9 @@ namespace ExcelDna.Integration
 {
     public enum ExcelError
     {
-        ExcelErrorNull = 0,
-        ExcelErrorDiv0 = 7,
         ExcelErrorValue = 15,
-        ExcelErrorRef = 23,
         ExcelErrorName = 29,
-        ExcelErrorNum = 36,
-        ExcelErrorNA = 42,
-        ExcelErrorGettingData = 43
+        ExcelErrorNA = 42
     }
 
     public sealed class ExcelMissing
@@ -56,15 +50,6 @@ namespace ExcelDna.Integration
         public bool IsThreadSafe;
         public bool IsVolatile;
         public bool IsHidden;
-
-        public ExcelFunctionAttribute()
-        {
-        }
-
-        public ExcelFunctionAttribute(string description)
-        {
-            Description = description;
-        }
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
@@ -72,15 +57,6 @@ namespace ExcelDna.Integration
     {
         public string Name;
         public string Description;
-
-        public ExcelArgumentAttribute()
-        {
-        }
-
-        public ExcelArgumentAttribute(string description)
-        {
-            Description = description;
-        }
     }
 
     public static class ExcelDnaUtil
@@ -98,15 +74,14 @@ namespace ExcelDna.Integration
             public readonly List<ExcelReference> Callers = new List<ExcelReference>();
             public object Result;
             public bool Done;
-            public bool Delivering;
         }
 
-        private static readonly Dictionary<string, AsyncCall> Calls = new Dictionary<string, AsyncCall>();
+        private static readonly Dictionary<(string, object), AsyncCall> Calls = new Dictionary<(string, object), AsyncCall>();
 
         /// <summary>#N/A while the function runs on a background thread; the calling cells are then recalculated and get its result.</summary>
         public static object Run(string callerFunctionName, object callerParameters, ExcelFunc function)
         {
-            var key = callerFunctionName + ":" + Canonical(callerParameters);
+            var key = (callerFunctionName, callerParameters);
             var caller = ExcelStandIn.Caller;
             AsyncCall call;
             lock (Calls)
@@ -115,7 +90,8 @@ namespace ExcelDna.Integration
                 {
                     if (call.Done)
                     {
-                        if (!call.Delivering)
+                        // kept while its calling cells are recalculated; a result for no cell is taken once
+                        if (call.Callers.Count == 0)
                         {
                             Calls.Remove(key);
                         }
@@ -150,30 +126,25 @@ namespace ExcelDna.Integration
                 {
                     ExcelStandIn.OnExcel(() =>
                     {
-                        List<ExcelReference> callers;
                         lock (Calls)
                         {
                             call.Result = result;
                             call.Done = true;
-                            call.Delivering = true;
-                            callers = call.Callers.ToList();
                         }
                         try
                         {
-                            ExcelStandIn.Recalculate(callers);
+                            ExcelStandIn.Recalculate(call.Callers);
                         }
                         finally
                         {
                             lock (Calls)
                             {
-                                call.Delivering = false;
-                                if (callers.Count > 0)
+                                if (call.Callers.Count > 0)
                                 {
                                     Calls.Remove(key);
                                 }
                             }
                         }
-                        return 0;
                     });
                 }
                 finally
@@ -182,24 +153,6 @@ namespace ExcelDna.Integration
                 }
             });
             return ExcelError.ExcelErrorNA;
-        }
-
-        private static string Canonical(object value)
-        {
-            switch (value)
-            {
-                case null:
-                    return "null";
-                case string s:
-                    return "\"" + s.Replace("\"", "\"\"") + "\"";
-                case object[,] grid:
-                    return "{" + string.Join(";", Enumerable.Range(0, grid.GetLength(0)).Select(r =>
-                        string.Join(",", Enumerable.Range(0, grid.GetLength(1)).Select(c => Canonical(grid[r, c]))))) + "}";
-                case Array array:
-                    return "[" + string.Join(",", array.Cast<object>().Select(Canonical)) + "]";
-                default:
-                    return Convert.ToString(value, CultureInfo.InvariantCulture);
-            }
         }
     }
 
@@ -223,27 +176,23 @@ namespace ExcelDna.Integration
         }
     }
 
+    /// <summary>A calling cell (0-based row and column).</summary>
     public class ExcelReference
     {
-        public ExcelReference(int rowFirst, int rowLast, int columnFirst, int columnLast, IntPtr sheetId)
+        public ExcelReference(int row, int column, IntPtr sheetId)
         {
-            RowFirst = rowFirst;
-            RowLast = rowLast;
-            ColumnFirst = columnFirst;
-            ColumnLast = columnLast;
+            RowFirst = row;
+            ColumnFirst = column;
             SheetId = sheetId;
         }
 
         public int RowFirst { get; }
-        public int RowLast { get; }
         public int ColumnFirst { get; }
-        public int ColumnLast { get; }
         public IntPtr SheetId { get; }
 
         public override bool Equals(object obj)
         {
-            return obj is ExcelReference other && other.SheetId == SheetId && other.RowFirst == RowFirst && other.RowLast == RowLast
-                   && other.ColumnFirst == ColumnFirst && other.ColumnLast == ColumnLast;
+            return obj is ExcelReference other && other.SheetId == SheetId && other.RowFirst == RowFirst && other.ColumnFirst == ColumnFirst;
         }
 
         public override int GetHashCode()

@@ -15,7 +15,6 @@ namespace Microsoft.Office.Interop.Excel
     public delegate void AppEvents_WorkbookOpenEventHandler(Workbook Wb);
     public delegate void AppEvents_WorkbookBeforeCloseEventHandler(Workbook Wb, ref bool Cancel);
     public delegate void AppEvents_NewWorkbookEventHandler(Workbook Wb);
-    public delegate void AppEvents_SheetChangeEventHandler(object Sh, Range Target);
     public delegate void WorkbookEvents_SheetActivateEventHandler(object Sh);
     public delegate void WorkbookEvents_SheetDeactivateEventHandler(object Sh);
     public delegate void WorkbookEvents_SheetChangeEventHandler(object Sh, Range Target);
@@ -32,20 +31,29 @@ namespace Microsoft.Office.Interop.Excel
 
         public event AppEvents_SheetSelectionChangeEventHandler SheetSelectionChange;
         public event AppEvents_WorkbookActivateEventHandler WorkbookActivate;
-        public event AppEvents_WorkbookOpenEventHandler WorkbookOpen;
+        // No workbook is opened from a file here, so WorkbookOpen never fires and its handlers need not be kept.
+        public event AppEvents_WorkbookOpenEventHandler WorkbookOpen { add { } remove { } }
         public event AppEvents_WorkbookBeforeCloseEventHandler WorkbookBeforeClose;
         public event AppEvents_NewWorkbookEventHandler NewWorkbook;
-        public event AppEvents_SheetChangeEventHandler SheetChange;
 
         public int Hwnd { get; }
         public string Version => "16.0";
         public Workbooks Workbooks { get; }
         public Workbook ActiveWorkbook { get; internal set; }
         public dynamic ActiveSheet => ActiveWorkbook?.ActiveWorksheet;
-        public Range Selection => ActiveWorkbook?.ActiveWorksheet.Selection;
-        public Range ActiveCell => Selection?.Cells[1, 1];
 
-        public void Calculate()
+        /// <summary>The top-left cell of the selection of the active sheet.</summary>
+        public Range ActiveCell
+        {
+            get
+            {
+                var selection = ActiveWorkbook?.ActiveWorksheet.Selection;
+                return selection == null ? null : new Range(selection.Worksheet, selection.Row, selection.Column, selection.Row, selection.Column);
+            }
+        }
+
+        /// <summary>Recalculates every formula of every open workbook.</summary>
+        public void CalculateFullRebuild()
         {
             ExcelStandIn.OnExcel(() =>
             {
@@ -56,22 +64,10 @@ namespace Microsoft.Office.Interop.Excel
             });
         }
 
-        public void CalculateFull()
-        {
-            Calculate();
-        }
-
-        public void CalculateFullRebuild()
-        {
-            Calculate();
-        }
-
         internal void RaiseSheetSelectionChange(Worksheet sheet, Range target) => SheetSelectionChange?.Invoke(sheet, target);
         internal void RaiseWorkbookActivate(Workbook workbook) => WorkbookActivate?.Invoke(workbook);
-        internal void RaiseWorkbookOpen(Workbook workbook) => WorkbookOpen?.Invoke(workbook);
         internal void RaiseWorkbookBeforeClose(Workbook workbook, ref bool cancel) => WorkbookBeforeClose?.Invoke(workbook, ref cancel);
         internal void RaiseNewWorkbook(Workbook workbook) => NewWorkbook?.Invoke(workbook);
-        internal void RaiseSheetChange(Worksheet sheet, Range target) => SheetChange?.Invoke(sheet, target);
     }
 
     public class Workbooks : IEnumerable<Workbook>
@@ -84,8 +80,6 @@ namespace Microsoft.Office.Interop.Excel
         {
             _application = application;
         }
-
-        public int Count => _workbooks.Count;
 
         public Workbook this[object index] => index is string name
             ? _workbooks.First(w => string.Equals(w.Name, name, StringComparison.OrdinalIgnoreCase))
@@ -128,11 +122,9 @@ namespace Microsoft.Office.Interop.Excel
         public event WorkbookEvents_SheetDeactivateEventHandler SheetDeactivate;
         public event WorkbookEvents_SheetChangeEventHandler SheetChange;
 
-        public Application Application { get; }
+        internal Application Application { get; }
         public string Name { get; }
-        public string FullName => Name;
         public Sheets Worksheets { get; }
-        public Sheets Sheets => Worksheets;
         public dynamic ActiveSheet => ActiveWorksheet;
         public dynamic CustomDocumentProperties { get; } = new DocumentProperties();
         internal Worksheet ActiveWorksheet { get; set; }
@@ -172,11 +164,7 @@ namespace Microsoft.Office.Interop.Excel
         internal void RaiseSheetActivate(Worksheet sheet) => SheetActivate?.Invoke(sheet);
         internal void RaiseSheetDeactivate(Worksheet sheet) => SheetDeactivate?.Invoke(sheet);
 
-        internal void RaiseSheetChange(Worksheet sheet, Range target)
-        {
-            SheetChange?.Invoke(sheet, target);
-            Application.RaiseSheetChange(sheet, target);
-        }
+        internal void RaiseSheetChange(Worksheet sheet, Range target) => SheetChange?.Invoke(sheet, target);
     }
 
     public class DocumentProperty
@@ -188,20 +176,12 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         public string Name { get; }
-        public object Value { get; set; }
+        public object Value { get; }
     }
 
     public class DocumentProperties : IEnumerable<DocumentProperty>
     {
         private readonly List<DocumentProperty> _properties = new List<DocumentProperty>();
-
-        public int Count => _properties.Count;
-
-        /// <summary>By name or 1-based position; an unknown name throws, as in Office.</summary>
-        public DocumentProperty this[object index] => index is string name
-            ? _properties.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase))
-              ?? throw new ArgumentException("No document property named " + name)
-            : _properties[Convert.ToInt32(index) - 1];
 
         public DocumentProperty Add(string name, bool linkToContent, int type, object value)
         {
@@ -226,11 +206,7 @@ namespace Microsoft.Office.Interop.Excel
             _workbook = workbook;
         }
 
-        public int Count => _sheets.Count;
-
-        public dynamic this[object index] => index is string name
-            ? _sheets.First(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase))
-            : _sheets[Convert.ToInt32(index) - 1];
+        public Worksheet this[string name] => _sheets.First(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase));
 
         /// <summary>A new sheet "SheetN"; it becomes the active sheet.</summary>
         public Worksheet Add()
@@ -249,8 +225,6 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Worksheet
     {
-        internal const int MaxRows = 1048576;
-        internal const int MaxColumns = 16384;
         private static readonly Dictionary<IntPtr, Worksheet> ById = new Dictionary<IntPtr, Worksheet>();
         internal readonly Dictionary<(int Row, int Column), Cell> CellMap = new Dictionary<(int Row, int Column), Cell>();
 
@@ -267,16 +241,22 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
-        public string Name { get; set; }
+        public string Name { get; }
         public Workbook Parent { get; }
         public RangeIndexer Range { get; }
-        public Range Cells => new Range(this, 1, 1, MaxRows, MaxColumns);
         internal IntPtr Id { get; }
         internal Range Selection { get; set; }
 
+        /// <summary>Recalculates the formulas of the sheet, row by row.</summary>
         public void Calculate()
         {
-            Cells.Calculate();
+            ExcelStandIn.OnExcel(() =>
+            {
+                foreach (var pair in CellMap.Where(p => p.Value.Formula != null).OrderBy(p => p.Key.Row).ThenBy(p => p.Key.Column).ToList())
+                {
+                    Evaluate(pair.Key.Row, pair.Key.Column, pair.Value);
+                }
+            });
         }
 
         public void Activate()
@@ -352,7 +332,7 @@ namespace Microsoft.Office.Interop.Excel
         internal void Evaluate(int row, int column, Cell cell)
         {
             var caller = ExcelStandIn.Caller;
-            ExcelStandIn.Caller = new ExcelReference(row - 1, row - 1, column - 1, column - 1, Id);
+            ExcelStandIn.Caller = new ExcelReference(row - 1, column - 1, Id);
             try
             {
                 cell.Grid = Formula.Evaluate(cell.Formula);
@@ -431,30 +411,18 @@ namespace Microsoft.Office.Interop.Excel
             _kind = kind;
         }
 
-        public Worksheet Worksheet { get; }
-        public dynamic Parent => Worksheet;
+        internal Worksheet Worksheet { get; }
         public int Row { get; }
         public int Column { get; }
         internal int LastRow { get; }
         internal int LastColumn { get; }
         public Range Rows => new Range(Worksheet, Row, Column, LastRow, LastColumn, Kind.Rows);
         public Range Columns => new Range(Worksheet, Row, Column, LastRow, LastColumn, Kind.Columns);
-        public Range Cells => new Range(Worksheet, Row, Column, LastRow, LastColumn);
         private int RowCount => LastRow - Row + 1;
         private int ColumnCount => LastColumn - Column + 1;
         public int Count => _kind == Kind.Rows ? RowCount : _kind == Kind.Columns ? ColumnCount : RowCount * ColumnCount;
 
         public string Address => CellAddress(Row, Column) + (RowCount * ColumnCount == 1 ? "" : ":" + CellAddress(LastRow, LastColumn));
-
-        /// <summary>The cell at 1-based row/column relative to this range.</summary>
-        public Range this[object RowIndex, object ColumnIndex]
-        {
-            get
-            {
-                int row = Row + Convert.ToInt32(RowIndex) - 1, column = Column + Convert.ToInt32(ColumnIndex) - 1;
-                return new Range(Worksheet, row, column, row, column);
-            }
-        }
 
         /// <summary>The formula of each cell; a constant as its text; "" for an empty cell.</summary>
         public dynamic Formula
@@ -465,34 +433,8 @@ namespace Microsoft.Office.Interop.Excel
             set => Write((object)value);
         }
 
-        /// <summary>The value of each cell (an error as its CVErr code, as the interop returns it).</summary>
-        public dynamic Value
-        {
-            get => Read((r, c) =>
-            {
-                var value = Worksheet.ValueAt(r, c);
-                return value is ExcelError error ? -2146826288 + (int)error : value;
-            });
-            set => Write((object)value);
-        }
-
-        public dynamic Value2
-        {
-            get => Value;
-            set => Write((object)value);
-        }
-
-        public void Calculate()
-        {
-            ExcelStandIn.OnExcel(() =>
-            {
-                foreach (var pair in Worksheet.CellMap.Where(p => p.Value.Formula != null && Contains(p.Key.Row, p.Key.Column))
-                             .OrderBy(p => p.Key.Row).ThenBy(p => p.Key.Column).ToList())
-                {
-                    Worksheet.Evaluate(pair.Key.Row, pair.Key.Column, pair.Value);
-                }
-            });
-        }
+        /// <summary>The value of each cell.</summary>
+        public dynamic Value => Read(Worksheet.ValueAt);
 
         internal static string CellAddress(int row, int column)
         {
@@ -503,8 +445,6 @@ namespace Microsoft.Office.Interop.Excel
             }
             return "$" + letters + "$" + row.ToString(CultureInfo.InvariantCulture);
         }
-
-        private bool Contains(int row, int column) => row >= Row && row <= LastRow && column >= Column && column <= LastColumn;
 
         // A single cell reads as a value; more cells as a 1-based object[,], as the interop does.
         private object Read(Func<int, int, object> read)
@@ -532,8 +472,7 @@ namespace Microsoft.Office.Interop.Excel
                 {
                     for (var c = 0; c < ColumnCount; c++)
                     {
-                        var item = value is object[,] grid ? grid[grid.GetLowerBound(0) + r, grid.GetLowerBound(1) + c] : value;
-                        Worksheet.SetContent(Row + r, Column + c, item);
+                        Worksheet.SetContent(Row + r, Column + c, value);
                     }
                 }
                 Worksheet.Parent.RaiseSheetChange(Worksheet, this);

@@ -4,7 +4,7 @@
 // usdRate(cash/a) / usdRate(cash/b), into the request currency ("local": the asset's own at positions granularity,
 // the first known asset's otherwise). measureType defaults to relative. Unknown asset: that result has status 404
 // "The asset was not found" in a 200 answer; a portfolio result with unknown assets has status 206. A request a
-// route cannot serve gets 400 (404 for an unknown scenario or stress driver) with {"detail", "message"}, so does a
+// route cannot serve gets 400 (404 for an unknown scenario or stress driver) with {"detail"}, so does a
 // positions-granularity request with more than 100 positions (the API's limit per request; not for taxons).
 using System;
 using System.Collections.Generic;
@@ -20,7 +20,7 @@ namespace IxdariaApi
         private static readonly string[] AllLevels = { "positions", "portfolio", "contributions" };
         private static readonly string[] NoContributions = { "positions", "portfolio" };
 
-        partial void AddReccoRoutes()
+        private void AddReccoRoutes()
         {
             Recco("risk-measures/([^/]+)/granularities/([^/]+)", RiskMeasures);
             Recco("risk-measures/([^/]+)/granularities/([^/]+)/aggregations/taxons", RiskMeasureTaxons);
@@ -52,7 +52,7 @@ namespace IxdariaApi
                 }
                 catch (ReccoException e)
                 {
-                    return ApiResponse.Json(e.Status, new { title = e.Status == 404 ? "Not Found" : "Bad Request", status = e.Status, detail = e.Message, message = e.Message });
+                    return ApiResponse.Problem(e.Status, e.Message);
                 }
             });
         }
@@ -61,7 +61,7 @@ namespace IxdariaApi
         // c_i = R_i²/R (they add up to R). Relative: R_i/|v_i|, R/|Σv|, c_i/|Σv|.
         private JToken RiskMeasures(ApiRequest request, JToken body)
         {
-            var risk = ReadRisk(request, body, Level(request, 2, AllLevels));
+            var risk = ReadRisk(request, body);
             return Output(Results(risk.Book, risk.Level, line => Value(risk.Position(line)), known => Value(risk.Portfolio)));
         }
 
@@ -71,7 +71,7 @@ namespace IxdariaApi
         // 206 when an unknown asset is under the taxon.
         private JToken RiskMeasureTaxons(ApiRequest request, JToken body)
         {
-            var risk = ReadRisk(request, body, Level(request, 2, AllLevels));
+            var risk = ReadRisk(request, body);
             var book = risk.Book;
             string TaxonOf(Line line, string taxonomy) => (string)line.Taxons?.FirstOrDefault(t => (string)t["taxonomy"] == taxonomy)?["taxon"];
             var taxonomies = book.Lines.Where(line => line.Taxons != null).SelectMany(line => line.Taxons.Select(t => (string)t["taxonomy"])).Distinct();
@@ -135,9 +135,7 @@ namespace IxdariaApi
         private JToken CurrentMeasures(ApiRequest request, JToken body)
         {
             var measure = request.Param(1);
-            var level = Level(request, 2, AllLevels);
-            var book = ReadBook(body["portfolio"], level);
-            var relative = Relative(body["context"], book);
+            var (level, book, relative) = ReadRequest(request, body, 2, AllLevels);
             bool IsBond(Line line) => (string)line.Asset["assetClass"] == "bond";
             Func<Line, double> K;
             switch (measure.ToLowerInvariant())
@@ -150,79 +148,54 @@ namespace IxdariaApi
                 default: throw Bad($"Unknown current measure {measure}");
             }
 
-            var per = relative ? Math.Abs(book.Total) : 1;
+            var per = Per(relative, book.Known);
             return Output(Results(book, level,
                 line => Value(level == "contributions" ? K(line) * line.Value / per : relative ? K(line) : K(line) * line.Value),
                 known => Value(known.Sum(line => K(line) * line.Value) / per)));
         }
 
         // Two request shapes share this path: scenarios.stresses present = stress drivers, else stress scenarios.
-        // Scenarios (ids, else all of scenarios.type): P&L = Σ v × the scenario's shock for the asset's class, one value per
-        // scenario id. Drivers: P&L = Σ v × r over the assets of the driver's class (0 for others), r = shock value when
-        // relative, value/price (price change in the asset's currency) when absolute, one value per stress key.
+        // Scenarios (scenarios.ids): P&L = Σ v × the scenario's shock for the asset's class, one value per scenario id.
+        // Drivers: P&L = Σ v × r over the assets of the driver's class (0 for others), r = shock value when relative,
+        // value/price (price change in the asset's currency) when absolute, one value per stress key.
         // Relative: / |Σv|. The time horizon plays no part (instant shocks).
         private JToken StressScenarios(ApiRequest request, JToken body)
         {
-            if (request.Param(1) != "pnl")
+            OnlyMeasure(request, "pnl");
+            var (level, book, relative) = ReadRequest(request, body, 2, NoContributions);
+            var stresses = body["scenarios"]["stresses"];
+            var field = stresses != null ? "key" : "id";
+            var shocks = stresses?.Select(stress =>
             {
-                throw Bad($"Unknown stress measure {request.Param(1)}");
-            }
-
-            var level = Level(request, 2, NoContributions);
-            var book = ReadBook(body["portfolio"], level);
-            var relative = Relative(body["context"], book);
-            double Pnl(List<Line> lines, Func<Line, double> shock) => lines.Sum(line => line.Value * shock(line)) / (relative ? Math.Abs(lines.Sum(line => line.Value)) : 1);
-            Func<List<Line>, JObject> scenarioValues;
-            var stresses = body["scenarios"]?["stresses"];
-            if (stresses != null)
+                var id = (string)stress["stressDriver"]["id"];
+                var driver = StressDrivers.FirstOrDefault(d => (string)d["id"] == id) ?? throw Bad($"Stress driver {id} was not found", 404);
+                var shock = stress["stressDriver"]["shock"];
+                var absolute = (string)shock["type"] == "absolute";
+                return (Key: (string)stress["key"], Shock: (Func<Line, double>)(line => (string)line.Asset["assetClass"] != (string)driver["assetClass"] ? 0
+                    : absolute ? (double)shock["value"] / (double)line.Asset["price"] : (double)shock["value"]));
+            }).ToList() ?? body["scenarios"]["ids"].Values<int>().Select(id =>
             {
-                var drivers = stresses.Select(stress =>
-                {
-                    var id = (string)stress["stressDriver"]["id"];
-                    var driver = StressDrivers.FirstOrDefault(d => (string)d["id"] == id) ?? throw Bad($"Stress driver {id} was not found", 404);
-                    var shock = stress["stressDriver"]["shock"];
-                    var absolute = (string)shock["type"] == "absolute";
-                    return (Key: (string)stress["key"], Shock: (Func<Line, double>)(line => (string)line.Asset["assetClass"] != (string)driver["assetClass"] ? 0
-                        : absolute ? (double)shock["value"] / (double)line.Asset["price"] : (double)shock["value"]));
-                }).ToList();
-                scenarioValues = lines => new JObject { ["scenarios"] = new JArray(drivers.Select(d => new JObject { ["key"] = d.Key, ["value"] = Pnl(lines, d.Shock) })) };
-            }
-            else
+                var scenario = Scenarios.FirstOrDefault(s => (int)s["id"] == id) ?? throw Bad($"Stress scenario {id} was not found", 404);
+                return (Key: id.ToString(), Shock: (Func<Line, double>)(line => (double)scenario["shocks"][(string)line.Asset["assetClass"]]));
+            }).ToList();
+            return Output(WithScenarios(Results(book, level, lines => new JObject
             {
-                var ids = body["scenarios"]?["ids"]?.Values<int>().ToList();
-                var type = (string)body["scenarios"]?["type"];
-                var scenarios = ids?.Select(id => Scenarios.FirstOrDefault(s => (int)s["id"] == id) ?? throw Bad($"Stress scenario {id} was not found", 404)).ToList()
-                    ?? Scenarios.Where(s => type == null || (string)s["type"] == type).ToList();
-                scenarioValues = lines => new JObject
-                {
-                    ["scenarios"] = new JArray(scenarios.Select(s => new JObject { ["id"] = s["id"].ToString(), ["value"] = Pnl(lines, line => (double)s["shocks"][(string)line.Asset["assetClass"]]) }))
-                };
-            }
-
-            return Output(WithScenarios(Results(book, level, line => scenarioValues(new List<Line> { line }), scenarioValues)));
+                ["scenarios"] = new JArray(shocks.Select(s => new JObject { [field] = s.Key, ["value"] = lines.Sum(line => line.Value * s.Shock(line)) / Per(relative, lines) }))
+            })));
         }
 
         // Scenarios "1".."9": P&L_k = Φ⁻¹(k/10)·√Σ(σ_h,i·v_i)², σ_h = σ·√(timeHorizon/250), for every scenarios.type
         // (historical-innovations, historical-returns). Relative: / |Σv|.
         private JToken DistributionScenarios(ApiRequest request, JToken body)
         {
-            if (request.Param(1) != "pnl")
-            {
-                throw Bad($"Unknown stress measure {request.Param(1)}");
-            }
-
-            var level = Level(request, 2, NoContributions);
-            var book = ReadBook(body["portfolio"], level);
-            var relative = Relative(body["context"], book);
-            var horizon = (double?)body["scenarios"]?["timeHorizon"] ?? 10;
-            JObject Distribution(List<Line> lines)
+            OnlyMeasure(request, "pnl");
+            var (level, book, relative) = ReadRequest(request, body, 2, NoContributions);
+            var horizon = (double)body["scenarios"]["timeHorizon"];
+            return Output(WithScenarios(Results(book, level, lines =>
             {
                 var spread = Math.Sqrt(lines.Sum(line => Math.Pow((double)line.Asset["volatility"] * Math.Sqrt(horizon / DaysPerYear) * line.Value, 2)));
-                var per = relative ? Math.Abs(lines.Sum(line => line.Value)) : 1;
-                return new JObject { ["scenarios"] = new JArray(Enumerable.Range(1, 9).Select(k => new JObject { ["id"] = k.ToString(), ["value"] = Quantile(k / 10.0) * spread / per })) };
-            }
-
-            return Output(WithScenarios(Results(book, level, line => Distribution(new List<Line> { line }), Distribution)));
+                return new JObject { ["scenarios"] = new JArray(Enumerable.Range(1, 9).Select(k => new JObject { ["id"] = k.ToString(), ["value"] = Quantile(k / 10.0) * spread / Per(relative, lines) })) };
+            })));
         }
 
         // Per position: the methodology's measure, relative, of the asset alone (k·σ_h as in risk-measures, with the
@@ -368,19 +341,15 @@ namespace IxdariaApi
                 throw Bad($"Unknown performance measure {measure} or method {(string)body["method"]?["type"]}");
             }
 
-            var level = Level(request, 2, NoContributions);
-            var book = ReadBook(body["portfolio"], level);
-            var relative = Relative(body["context"], book);
+            var (level, book, relative) = ReadRequest(request, body, 2, NoContributions);
             double Return(Line line) => AssetTable.History(line.Asset).Last() / AssetTable.History(line.Asset).First() - 1;
-            JObject Figure(List<Line> lines)
+            return Output(Results(book, level, lines =>
             {
                 var value = lines.Sum(line => line.Value);
                 var r = lines.Sum(line => line.Value * Return(line)) / value;
                 var sigma = Math.Sqrt(lines.Sum(line => Math.Pow(line.Value * (double)line.Asset["volatility"], 2))) / Math.Abs(value);
                 return Value(measure == "sharpe-ratio" ? r / sigma : relative ? r : r * value);
-            }
-
-            return Output(Results(book, level, line => Figure(new List<Line> { line }), Figure));
+            }));
         }
 
         // Path x_t = Σ u_i·P_i,t over the table's month-end history within [start, end (default today)], sampled every
@@ -395,7 +364,7 @@ namespace IxdariaApi
             var sampling = measures.Select(m => (string)m["sampling"]).FirstOrDefault() ?? "monthly";
             var step = sampling == "quarterly" ? 3 : sampling == "annually" ? 12 : 1;
             var dates = Window(body["context"]["dates"]).Where((date, i) => i % step == 0).ToList();
-            return Output(Results(book, level, line => BacktestValues(new List<Line> { line }, book, measures, dates, step), known => BacktestValues(known, book, measures, dates, step)));
+            return Output(Results(book, level, lines => BacktestValues(lines, book, measures, dates, step)));
         }
 
         private JObject BacktestValues(List<Line> lines, Book book, List<JToken> measures, List<DateTime> dates, int step)
@@ -426,7 +395,7 @@ namespace IxdariaApi
             var level = Level(request, 1, NoContributions);
             var book = ReadBook(body["portfolio"], level);
             var dates = Window(body["context"]["dates"]);
-            JObject Values(List<Line> lines)
+            var results = Results(book, level, lines =>
             {
                 var path = ValuePath(lines, book, dates);
                 return new JObject
@@ -437,9 +406,7 @@ namespace IxdariaApi
                         ["value"] = PathFigure((string)m["measure"], path, dates, 12, (bool?)m["annualized"] ?? true, ((string)m["measureType"] ?? "relative") == "relative")
                     }))
                 };
-            }
-
-            var results = Results(book, level, line => Values(new List<Line> { line }), Values);
+            });
             foreach (var result in results.Where(result => result["values"] == null))
             {
                 result["values"] = new JArray(body["context"]["measures"].Select(m => new JObject { ["key"] = (string)m["key"], ["value"] = null }));
@@ -454,19 +421,13 @@ namespace IxdariaApi
         // none. Portfolio: the positions' flows summed per day and type (relative: / |Σv|).
         private JToken CashFlow(ApiRequest request, JToken body)
         {
-            if (request.Param(1) != "expected-values")
-            {
-                throw Bad($"Unknown cash-flow measure {request.Param(1)}");
-            }
-
-            var level = Level(request, 2, NoContributions);
-            var book = ReadBook(body["portfolio"], level);
-            var relative = Relative(body["context"], book);
+            OnlyMeasure(request, "expected-values");
+            var (level, book, relative) = ReadRequest(request, body, 2, NoContributions);
             var start = ((DateTime?)body["context"]?["dates"]?["start"] ?? DateTime.Today).Date;
             var end = ((DateTime?)body["context"]?["dates"]?["end"] ?? start.AddYears(2)).Date;
-            JObject Schedule(List<Line> lines)
+            return Output(Results(book, level, lines =>
             {
-                var per = relative ? Math.Abs(lines.Sum(line => line.Value)) : 1;
+                var per = Per(relative, lines);
                 var flows = lines.Where(line => (string)line.Asset["assetClass"] == "bond")
                     .SelectMany(line => Flows(line.Asset, start.AddDays(-1)).Where(flow => flow.Date <= end).Select(flow => (flow.Date, flow.Type, Value: line.Amount * flow.Amount * line.Fx)))
                     .GroupBy(flow => (flow.Date, flow.Type)).OrderBy(g => g.Key.Date).ThenBy(g => g.Key.Type);
@@ -477,9 +438,7 @@ namespace IxdariaApi
                         ["paymentBucket"] = g.Key.Date.ToString("yyyy-MM-dd"), ["value"] = g.Sum(flow => flow.Value) / per, ["type"] = g.Key.Type, ["conditional"] = false
                     }))
                 };
-            }
-
-            return Output(Results(book, level, line => Schedule(new List<Line> { line }), Schedule));
+            }));
         }
 
         // ---- shared: book, results, risk, bonds, paths ----
@@ -553,6 +512,23 @@ namespace IxdariaApi
             return allowed.Contains(level) ? level : throw Bad($"Granularity {level} is not supported by this measure");
         }
 
+        /// <summary>400 unless route group 1 is <paramref name="measure"/>, the only measure the route has.</summary>
+        private static void OnlyMeasure(ApiRequest request, string measure)
+        {
+            if (request.Param(1) != measure)
+            {
+                throw Bad($"Unknown measure {request.Param(1)}");
+            }
+        }
+
+        /// <summary>The granularity (route group <paramref name="group"/>), body.portfolio valued at it, and whether body.context asks a relative figure.</summary>
+        private (string Level, Book Book, bool Relative) ReadRequest(ApiRequest request, JToken body, int group, string[] levels)
+        {
+            var level = Level(request, group, levels);
+            var book = ReadBook(body["portfolio"], level);
+            return (level, book, Relative(body["context"], book));
+        }
+
         /// <summary>The positions valued as the file header says (own currency for "local" at positions level).</summary>
         private Book ReadBook(JToken portfolio, string level)
         {
@@ -588,16 +564,12 @@ namespace IxdariaApi
             return relative || !book.Weights ? relative : throw Bad("An absolute measure type cannot be computed for a weighted portfolio");
         }
 
-        private Risk ReadRisk(ApiRequest request, JToken body, string level)
+        private Risk ReadRisk(ApiRequest request, JToken body)
         {
+            var (level, book, relative) = ReadRequest(request, body, 2, AllLevels);
             var context = body["context"];
-            var book = ReadBook(body["portfolio"], level);
             var k = RiskMultiple(request.Param(1), (double?)context?["confidenceLevel"] ?? 0.95);
-            return new Risk
-            {
-                Book = book, Level = level, Relative = Relative(context, book),
-                Single = line => k * ScaledSigma(line.Asset, context, body["scenarios"]) * Math.Abs(line.Value)
-            };
+            return new Risk { Book = book, Level = level, Relative = relative, Single = line => k * ScaledSigma(line.Asset, context, body["scenarios"]) * Math.Abs(line.Value) };
         }
 
         /// <summary>k: volatility 1, var z_c, es φ(z_c)/(1 − c), average-loss φ(0) (the mean loss of the normal).</summary>
@@ -646,6 +618,13 @@ namespace IxdariaApi
             result["status"] = result["status"] ?? (unknown.Count > 0 ? Status(206, unknown) : Status(200));
             return new JArray(Keyed("portfolio", result));
         }
+
+        /// <summary>Results whose position figure is the portfolio figure of that position alone.</summary>
+        private static JArray Results(Book book, string level, Func<List<Line>, JObject> figure) =>
+            Results(book, level, line => figure(new List<Line> { line }), figure);
+
+        /// <summary>The divisor of a relative figure over <paramref name="lines"/>: |Σv| (1 when absolute).</summary>
+        private static double Per(bool relative, IEnumerable<Line> lines) => relative ? Math.Abs(lines.Sum(line => line.Value)) : 1;
 
         /// <summary>{key, status (200 unless the body has one), [type], ...body}.</summary>
         private static JObject Keyed(string key, JObject body, string type = null)

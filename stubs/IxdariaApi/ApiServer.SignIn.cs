@@ -97,12 +97,12 @@ namespace IxdariaApi
 
                 var accessToken = NewToken();
                 _accessTokens[accessToken] = grant.User;
-                return ApiResponse.Json(200, new { access_token = accessToken, refresh_token = refreshToken, expires_in = ExpiresIn, token_type = "Bearer" });
+                return ApiResponse.Json(200, new { access_token = accessToken, refresh_token = refreshToken, expires_in = ExpiresIn });
             }
         }
 
-        // The bearer's user: sub "auth0|<user>", email = user, names from the e-mail's local part split at dots
-        // ("jane.doe@…" → given_name Jane, family_name Doe). No valid bearer → 401.
+        // The bearer's user's names from the e-mail's local part split at dots ("jane.doe@…" → given_name Jane,
+        // family_name Doe). No valid bearer → 401.
         private ApiResponse UserInfo(ApiRequest request)
         {
             var user = BearerUser(request);
@@ -112,14 +112,7 @@ namespace IxdariaApi
             }
 
             var names = user.Split('@')[0].Split('.').Select(part => CultureInfo.InvariantCulture.TextInfo.ToTitleCase(part)).ToArray();
-            return ApiResponse.Json(200, new
-            {
-                sub = "auth0|" + user,
-                email = user,
-                name = string.Join(" ", names),
-                given_name = names[0],
-                family_name = string.Join(" ", names.Skip(1))
-            });
+            return ApiResponse.Json(200, new { given_name = names[0], family_name = string.Join(" ", names.Skip(1)) });
         }
 
         /// <summary>The user of `Authorization: Bearer <token>` when the token is the start jwt or one issued at /oauth/token.</summary>

@@ -7,15 +7,13 @@ using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace IxdariaApi
 {
     /// <summary>
     /// The routes live in partial files: ApiServer.Routes.cs (cerberus, copernic, scenarios, addin),
-    /// ApiServer.SignIn.cs (authorize, oauth/token, userinfo, logout). The recco/v2 routes go in a file of
-    /// their own that implements <see cref="AddReccoRoutes"/> with calls to <see cref="Add"/>.
+    /// ApiServer.SignIn.cs (authorize, oauth/token, userinfo, logout), ApiServer.Recco.cs (recco/v2).
     /// </summary>
     public partial class ApiServer
     {
@@ -30,7 +28,7 @@ namespace IxdariaApi
         /// <summary>data/assets.json.</summary>
         internal AssetTable Assets { get; }
 
-        /// <summary>data/scenarios.json "scenarios": id, name, type, description, shocks (relative price change per assetClass).</summary>
+        /// <summary>data/scenarios.json "scenarios": id, name, type, shocks (relative price change per assetClass).</summary>
         internal IReadOnlyList<JObject> Scenarios { get; }
 
         /// <summary>data/scenarios.json "stressDrivers": id, description, assetClass (the class it moves), shockTypes.</summary>
@@ -76,9 +74,6 @@ namespace IxdariaApi
             _listener.Close();
         }
 
-        /// <summary>Implemented by the recco/v2 routes file; until then every /recco/v2/ path gets the 404 of an unserved route.</summary>
-        partial void AddReccoRoutes();
-
         /// <summary>Serves <paramref name="method"/> requests whose path matches <paramref name="pattern"/> (anchored regex; groups via ApiRequest.Param).</summary>
         internal void Add(string method, string pattern, Func<ApiRequest, ApiResponse> handler, bool anonymous = false)
         {
@@ -109,11 +104,6 @@ namespace IxdariaApi
             try
             {
                 response = Dispatch(new ApiRequest(context.Request));
-            }
-            catch (JsonException e)
-            {
-                var text = "Invalid JSON body: " + e.Message.Split('\n')[0];
-                response = ApiResponse.Json(400, new { title = "Bad Request", status = 400, detail = text, message = text });
             }
             catch (Exception e)
             {

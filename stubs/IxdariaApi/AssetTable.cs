@@ -11,15 +11,13 @@ namespace IxdariaApi
     /// <summary>
     /// Rows of data/assets.json keyed by id ("isin/…", "figi/…", "cash/…"). Fields: id, name, assetClass
     /// (equity|bond|cash|commodity), currency.id, price (own currency; bonds per 100 nominal, cash 1), volatility
-    /// (annual), liquidityHorizon (days); equities and bonds: sector, country; bonds: coupon (annual rate),
-    /// couponFrequency (per year), maturity (yyyy-MM-dd); cash and metals: usdRate (USD value of one unit); optional
-    /// history (month-end prices from historyStart, the last one the current price; absent = flat at price).
+    /// (annual), liquidityHorizon (days); bonds: coupon (annual rate), couponFrequency (per year), maturity
+    /// (yyyy-MM-dd); cash and metals: usdRate (USD value of one unit); optional history (month-end prices from
+    /// historyStart, the last one the current price; absent = flat at price).
     /// Top level: mainUniverse, historyStart, prcMethodologies, prgMethodologies (the recco/v2 DTO shapes).
     /// </summary>
-    public partial class AssetTable
+    public class AssetTable
     {
-        private static readonly string[] Prefixes = { "isin", "figi", "cash" };
-
         // an ISIN, a FIGI, an ISO currency or metal code
         private static readonly Dictionary<string, string> CodeFormats = new Dictionary<string, string>
         {
@@ -48,8 +46,6 @@ namespace IxdariaApi
             HistoryDates = Enumerable.Range(0, 13).Select(month => start.AddMonths(month)).ToList();
         }
 
-        public IEnumerable<JObject> All => _assets.Values;
-
         /// <summary>"prefix/CODE" (prefix lower-, code upper-cased) for an id with a known prefix, else null (malformed).</summary>
         public static string Normalize(string id)
         {
@@ -61,7 +57,7 @@ namespace IxdariaApi
 
             var prefix = id.Substring(0, slash).Trim().ToLowerInvariant();
             var code = id.Substring(slash + 1).Trim().ToUpperInvariant();
-            return Prefixes.Contains(prefix) && Regex.IsMatch(code, CodeFormats[prefix]) ? prefix + "/" + code : null;
+            return CodeFormats.TryGetValue(prefix, out var format) && Regex.IsMatch(code, format) ? prefix + "/" + code : null;
         }
 
         /// <summary>The asset's prices (own currency) at <see cref="HistoryDates"/>.</summary>

@@ -23,15 +23,12 @@ namespace IxdariaApi
         /// <summary>The user the credentials belong to (null on anonymous routes).</summary>
         public string User { get; set; }
 
-        private readonly string _contentType;
-
         public ApiRequest(HttpListenerRequest request)
         {
             Method = request.HttpMethod;
             Path = request.Url.AbsolutePath;
             Query = request.QueryString;
             Headers = request.Headers;
-            _contentType = request.ContentType ?? "";
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
             {
                 Body = reader.ReadToEnd();
@@ -43,22 +40,8 @@ namespace IxdariaApi
 
         public JToken Json() => JToken.Parse(Body);
 
-        /// <summary>The body's fields, posted as JSON or as an HTML form.</summary>
-        public NameValueCollection Form()
-        {
-            if (!_contentType.Contains("json"))
-            {
-                return HttpUtility.ParseQueryString(Body);
-            }
-
-            var form = new NameValueCollection();
-            foreach (var property in ((JObject)Json()).Properties())
-            {
-                form[property.Name] = (string)property.Value;
-            }
-
-            return form;
-        }
+        /// <summary>The fields of a form-encoded body.</summary>
+        public NameValueCollection Form() => HttpUtility.ParseQueryString(Body);
     }
 
     public class ApiResponse
@@ -80,8 +63,8 @@ namespace IxdariaApi
         /// <summary>{"message": text}, the error body the cerberus, copernic and recco clients read.</summary>
         public static ApiResponse Message(int status, string message) => Json(status, new { message });
 
-        /// <summary>The problem body the scenarios and addin clients read (`detail`).</summary>
-        public static ApiResponse Problem(int status, string title, string detail) => Json(status, new { title, status, detail });
+        /// <summary>{"detail": text}, the error body the scenarios, addin and recco clients read.</summary>
+        public static ApiResponse Problem(int status, string detail) => Json(status, new { detail });
 
         public void WriteTo(HttpListenerResponse response)
         {

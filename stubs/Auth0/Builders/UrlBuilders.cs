@@ -25,7 +25,7 @@ namespace Auth0.AuthenticationApi.Builders
         public Uri Build()
         {
             var query = _parameters.Select(p => p.Value == null ? p.Key : p.Key + "=" + Uri.EscapeDataString(p.Value));
-            return new Uri(_parameters.Count == 0 ? _url : _url + "?" + string.Join("&", query));
+            return new Uri(_url + "?" + string.Join("&", query));
         }
     }
 

@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes;
-using Ixdaria.Rexcel.Addin.Utils;
 using Ixdaria.Rexcel.Recco2.Enums;
 
 namespace Ixdaria.Rexcel.Addin.Parsers
@@ -14,14 +12,9 @@ namespace Ixdaria.Rexcel.Addin.Parsers
 
         public static ScenarioType Parse(object rawValue)
         {
-            if (ExcelUtils.IsEmpty(rawValue)) return null;
+            var value = LimitedStringParameterParser.Parse(rawValue, Parameters.ScenarioType);
 
-            var value = rawValue.ToString().Trim();
-
-            var scenarioType = ScenarioTypes.FirstOrDefault(type => type.Name.Equals(value, StringComparison.InvariantCultureIgnoreCase));
-
-            return scenarioType
-                   ?? throw new InvalidParameterException(Parameters.ScenarioType, rawValue.ToString());
+            return value == null ? null : ScenarioTypes.First(type => type.Name == value);
         }
     }
 }

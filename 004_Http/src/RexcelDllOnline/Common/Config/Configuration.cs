@@ -78,11 +78,7 @@ namespace Ixdaria.Rexcel.Common.Config
             return MetalUnit.All.FirstOrDefault(unit => unit.Name == name) ?? MetalUnit.TroyOunce;
         }
 
-        public void SetMetalUnit(MetalUnit metalUnit)
-        {
-            Save(ConfigurationName.MetalUnit, metalUnit.Name);
-            ConfigurationChanged?.Invoke(this, new ConfigurationChangedEventArgs(ConfigurationName.MetalUnit, metalUnit));
-        }
+        public void SetMetalUnit(MetalUnit metalUnit) => Set(ConfigurationName.MetalUnit, metalUnit.Name);
 
         public int GetSynchronizationInterval() => Get<int>(ConfigurationName.SynchronizationInterval);
 
@@ -114,12 +110,6 @@ namespace Ixdaria.Rexcel.Common.Config
 
         private void Set(ConfigurationName name, object value)
         {
-            Save(name, value);
-            ConfigurationChanged?.Invoke(this, new ConfigurationChangedEventArgs(name, value));
-        }
-
-        private void Save(ConfigurationName name, object value)
-        {
             lock (_lock)
             {
                 _userSettings[name.ToString()] = value == null ? JValue.CreateNull() : JToken.FromObject(value);
@@ -128,6 +118,7 @@ namespace Ixdaria.Rexcel.Common.Config
             }
 
             Log.Info("Setting changed: " + name);
+            ConfigurationChanged?.Invoke(this, new ConfigurationChangedEventArgs(name, value));
         }
     }
 }

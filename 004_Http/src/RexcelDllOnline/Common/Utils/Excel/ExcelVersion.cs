@@ -10,22 +10,22 @@ namespace Ixdaria.Rexcel.Common.Utils.Excel
             { "12.0", "Excel2007" }, { "14.0", "Excel2010" }, { "15.0", "Excel2013" }, { "16.0", "Excel2016" }
         };
 
-        public string Version { get; }
+        private readonly string _version;
 
         public ExcelVersion(string version)
         {
-            Version = version;
+            _version = version;
         }
 
         /// <summary>Platform word for the User-Agent and the templates query: Excel2016, ExcelXX.0 or Unknown.</summary>
         public string ToShortString()
         {
-            if (Version == null)
+            if (_version == null)
             {
                 return "Unknown";
             }
 
-            return ShortNames.TryGetValue(Version, out var shortName) ? shortName : "Excel" + Version;
+            return ShortNames.TryGetValue(_version, out var shortName) ? shortName : "Excel" + _version;
         }
     }
 }

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Ixdaria.Rexcel.Forecast.dto;
 
 namespace Ixdaria.Rexcel.Addin.Gui.Components.Library.StressTests
 {
     /// <summary>Stress scenarios grouped by type, the stress drivers and the recently opened stress tests.</summary>
-    [ComVisible(true)]
     public class StressTestsView : UserControl, IStressTestsView
     {
         private readonly ListBox _recentStressTests = new ListBox { Name = "recentStressTests", Dock = DockStyle.Top, Height = 80 };
