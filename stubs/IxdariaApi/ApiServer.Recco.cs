@@ -178,10 +178,10 @@ namespace IxdariaApi
                 var scenario = Scenarios.FirstOrDefault(s => (int)s["id"] == id) ?? throw Bad($"Stress scenario {id} was not found", 404);
                 return (Key: id.ToString(), Shock: (Func<Line, double>)(line => (double)scenario["shocks"][(string)line.Asset["assetClass"]]));
             }).ToList();
-            return Output(WithScenarios(Results(book, level, lines => new JObject
+            return Output(Results(book, level, lines => new JObject
             {
                 ["scenarios"] = new JArray(shocks.Select(s => new JObject { [field] = s.Key, ["value"] = lines.Sum(line => line.Value * s.Shock(line)) / Per(relative, lines) }))
-            })));
+            }));
         }
 
         // Scenarios "1".."9": P&L_k = Φ⁻¹(k/10)·√Σ(σ_h,i·v_i)², σ_h = σ·√(timeHorizon/250), for every scenarios.type
@@ -191,11 +191,11 @@ namespace IxdariaApi
             OnlyMeasure(request, "pnl");
             var (level, book, relative) = ReadRequest(request, body, 2, NoContributions);
             var horizon = (double)body["scenarios"]["timeHorizon"];
-            return Output(WithScenarios(Results(book, level, lines =>
+            return Output(Results(book, level, lines =>
             {
                 var spread = Math.Sqrt(lines.Sum(line => Math.Pow((double)line.Asset["volatility"] * Math.Sqrt(horizon / DaysPerYear) * line.Value, 2)));
                 return new JObject { ["scenarios"] = new JArray(Enumerable.Range(1, 9).Select(k => new JObject { ["id"] = k.ToString(), ["value"] = Quantile(k / 10.0) * spread / Per(relative, lines) })) };
-            })));
+            }));
         }
 
         // Per position: the methodology's measure, relative, of the asset alone (k·σ_h as in risk-measures, with the
@@ -652,17 +652,6 @@ namespace IxdariaApi
         private static JObject Value(double? value) => new JObject { ["value"] = value };
 
         private static JObject Output(JArray results) => new JObject { ["results"] = results };
-
-        /// <summary>Stress results always carry a scenarios list (empty for an unknown asset).</summary>
-        private static JArray WithScenarios(JArray results)
-        {
-            foreach (var result in results)
-            {
-                result["scenarios"] = result["scenarios"] ?? new JArray();
-            }
-
-            return results;
-        }
 
         /// <summary>Φ (Abramowitz–Stegun 7.1.26, error below 1.5e-7).</summary>
         private static double Cdf(double x)

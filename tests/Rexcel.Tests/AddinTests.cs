@@ -60,14 +60,17 @@ namespace Rexcel.Tests
                 Assert.Equal("update key, new value is test-key", Formula("A2", "=admelSetApiKey(\"test-key\")")[0, 0]);
                 Assert.Equal("CHF", Formula("B2", formula)[0, 0]);
 
-                // the bearer token replaces the (valid) key
+                // the bearer token is used once its method is: until then the key stays
                 Assert.Equal("JWT updated", Formula("A2", "=admelSetJwt(\"wrong-jwt\")")[0, 0]);
+                Assert.Equal("CHF", Formula("B2", formula)[0, 0]);
+                Configuration.Instance.SetAuthMethod("Jwt");
                 Assert.Equal(ExcelError.ExcelErrorNA, Formula("B2", formula)[0, 0]);
                 Formula("A2", $"=admelSetJwt(\"{Jwt}\")");
                 Assert.Equal("CHF", Formula("B2", formula)[0, 0]);
             }
             finally
             {
+                Configuration.Instance.SetAuthMethod("ApiKey");
                 Formula("A2", $"=admelSetApiKey(\"{ApiKey}\")");
             }
         }

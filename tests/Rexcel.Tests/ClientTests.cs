@@ -147,6 +147,10 @@ namespace Rexcel.Tests
             var port = ApiFixture.FreePort();
             var nothing = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/") };
             Assert.Equal(ConnectionStatus.ErrorType.Network, (await ConnectionTester.TestConnection(nothing)).Error);
+
+            Configuration.Instance.SetIxdariaURL(nothing.BaseAddress.ToString());
+            Assert.Equal(ConnectionStatus.ErrorType.Network, (await ConnectionTester.TestConnection(ApiFixture.ApiKey)).Error);
+            Configuration.Instance.SetIxdariaURL(_api.Server.Url);
         }
     }
 }

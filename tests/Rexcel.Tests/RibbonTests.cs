@@ -22,6 +22,7 @@ using Xunit;
 using static Rexcel.Tests.ApiFixture;
 using Application = Microsoft.Office.Interop.Excel.Application;
 using AuthenticationManager = Ixdaria.Rexcel.Addin.Services.Authentication.AuthenticationManager;
+using OAuthService = Ixdaria.Rexcel.Addin.Services.Authentication.OAuthService;
 using Button = System.Windows.Forms.Button;
 using Label = System.Windows.Forms.Label;
 using TextBox = System.Windows.Forms.TextBox;
@@ -221,6 +222,8 @@ namespace Rexcel.Tests
         {
             const string formula = "=elAssetCurrency({\"CH0012032048\"})";
             var oAuth = AuthenticationManager.Instance.GetOAuthService();
+            var statusChanged = new ManualResetEventSlim();
+            OAuthService.AuthenticationStatusEventHandler onStatusChanged = sender => statusChanged.Set();
             Assert.True(new Uri(_api.Server.Url).Authority == Configuration.Instance.GetAuthDomain(), "the sign-in domain (setting AuthDomain) is the API stand-in's");
             try
             {
@@ -243,6 +246,9 @@ namespace Rexcel.Tests
                 Assert.True(oAuth.IsLoggedIn());
                 Assert.False(pane.Visible);
                 Assert.Equal("CHF", Formula("R9", formula)[0, 0]);
+                // a key saved meanwhile is kept for later: the signed-in user's header stays
+                Configuration.Instance.SetApiKey("wrong-key");
+                Assert.Equal("CHF", Formula("R9", formula)[0, 0]);
 
                 // what the refresh job does when the token expires: a new token, still accepted
                 var header = AuthenticationConfiguration.Instance.GetAuthHeader().Value;
@@ -255,9 +261,18 @@ namespace Rexcel.Tests
                 Assert.Equal("", Configuration.Instance.GetRefreshToken());
                 Assert.Equal((false, true, false), Buttons());
                 Assert.Equal(ExcelError.ExcelErrorNA, Formula("R9", formula)[0, 0]);
+
+                // at the next start the stored refresh token is rejected: the ribbon is told and offers the login
+                Configuration.Instance.SetAuthMethod("ApiKey");
+                Configuration.Instance.SetRefreshToken("expired-refresh-token");
+                oAuth.AuthenticationStatusChanged += onStatusChanged;
+                Configuration.Instance.SetAuthMethod("OAuth");
+                Assert.True(statusChanged.Wait(10000));
+                Assert.Equal((false, true, false), Buttons());
             }
             finally
             {
+                oAuth.AuthenticationStatusChanged -= onStatusChanged;
                 Configuration.Instance.SetAuthMethod("ApiKey");
                 Configuration.Instance.SetApiKey(ApiKey);
             }

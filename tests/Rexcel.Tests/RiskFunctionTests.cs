@@ -154,6 +154,8 @@ namespace Rexcel.Tests
             var column = F("N11", "=ewrDistribution('pnl','portfolio','historical-returns',10,{ROG,CONF},{0.5,0.5},'CHF',FALSE)");
             Assert.Equal(Row(row, 0), Column(column, 0));
             Near(Z90 * Norm(0.5 * Vol("ROG"), 0.5 * Vol("CONF")) * Math.Sqrt(10 / 250.0), row[0, 8]);
+            Assert.Equal(Row(F("M12", "=ewrDistribution('pnl','positions','historical-innovations',10,{ROG},{0.5},'CHF',TRUE)"), 0),
+                Row(F("M13", "=ewrDistribution('pnl','positions','historical-innovations',10,{ROG,UNKNOWN},{0.5,0.5},'CHF',TRUE)"), 0));
             Fails("M30", "=elStressScenario('pnl','positions',99,{ROG},{10},'CHF')", "Stress scenario 99 was not found");
         }
 
@@ -258,6 +260,7 @@ namespace Rexcel.Tests
             Assert.Equal(Row(allDates, 1).Where(value => !"".Equals(value)), Column(byColumn, 1));
             Fails("AA40", "=elCashFlow('expected-values','portfolio',{CONF},{100},'CHF','2025-01-01','2025-12-31','daily',TRUE)",
                 "Displaying cashflow types is not supported for portfolio granularity");
+            Fails("AA41", "=elCashFlow('expected-values','positions',{UNKNOWN},{10},'USD','2025-01-01','2025-12-31','daily',TRUE,TRUE,FALSE,FALSE)", "The asset was not found");
         }
 
         [Fact]
@@ -323,6 +326,7 @@ namespace Rexcel.Tests
                 F("AM1", "=AdmelEnableUniverseLimiter()");
                 var partial = F("AM2", "=elVar('portfolio',{ROG,SAP},{10,5},'CHF')");
                 Assert.Equal(new object[] { N(F("AM3", "=elVar('portfolio',{ROG},{10},'CHF')")[0, 0]), "Partial" }, new[] { N(partial[0, 0]), partial[0, 1] });
+                Fails("AM4", "=elBacktest('performance','portfolio',{SAP,UNKNOWN},{10,5},'CHF','2023-12-31','2024-03-31')", "The asset was not found");
             }
             finally
             {

@@ -46,7 +46,8 @@ namespace Ixdaria.Rexcel.R1C1
             {
                 if (ex.Content != null)
                 {
-                    var badRequest = JsonConvert.DeserializeObject<BadRequestResponse>(ex.Content);
+                    var badRequest = JsonConvert.DeserializeObject<BadRequestResponse>(ex.Content,
+                        new JsonSerializerSettings { Error = (sender, args) => args.ErrorContext.Handled = true });
                     if (!string.IsNullOrWhiteSpace(badRequest?.Detail))
                     {
                         throw new RexcelKnownException(badRequest.Detail);

@@ -65,7 +65,8 @@ namespace Ixdaria.Rexcel.Forecast
             {
                 if (ex.Content != null)
                 {
-                    var badRequest = Newtonsoft.Json.JsonConvert.DeserializeObject<BadRequestResponse>(ex.Content);
+                    var badRequest = Newtonsoft.Json.JsonConvert.DeserializeObject<BadRequestResponse>(ex.Content,
+                        new Newtonsoft.Json.JsonSerializerSettings { Error = (sender, args) => args.ErrorContext.Handled = true });
                     if (!string.IsNullOrWhiteSpace(badRequest?.Detail))
                     {
                         throw new Common.Error.RexcelKnownException(badRequest.Detail);

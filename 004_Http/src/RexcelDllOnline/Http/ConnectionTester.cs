@@ -14,7 +14,7 @@ namespace Ixdaria.Rexcel.Http
     {
         private const string UserAgent = "Rexcel/ConnectionTester";
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-        private static readonly string UrlApi = Configuration.Instance.GetIxdariaURL();
+        private static string UrlApi => Configuration.Instance.GetIxdariaURL();
         private const string TestUrl = "cerberus/assets/bulk";
         private const string TestContent = @"[""cash/CHF""]";
 

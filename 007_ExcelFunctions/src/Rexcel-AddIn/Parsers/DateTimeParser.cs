@@ -37,7 +37,7 @@ namespace Ixdaria.Rexcel.Addin.Parsers
                     ? date
                     : DateTime.Parse(rawValue);
             }
-            catch (FormatException)
+            catch (Exception e) when (e is FormatException || e is ArgumentException)
             {
                 throw new InvalidParameterException(
                     parameterAttribute,

@@ -70,7 +70,8 @@ namespace Ixdaria.Rexcel.Copernic
             {
                 if (copernicException.Content != null)
                 {
-                    var responseBody = JsonConvert.DeserializeObject<BadRequestResponseBody>(copernicException.Content);
+                    var responseBody = JsonConvert.DeserializeObject<BadRequestResponseBody>(copernicException.Content,
+                        new JsonSerializerSettings { Error = (sender, args) => args.ErrorContext.Handled = true });
 
                     if (responseBody != null && !string.IsNullOrWhiteSpace(responseBody.Message))
                     {

@@ -19,7 +19,7 @@ namespace Ixdaria.Rexcel.Recco2.Dto.StressScenario {
             [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
             public string Type { get; set; }
             [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
-            public int TimeHorizon { get; set; }
+            public int? TimeHorizon { get; set; }
         }
 
     }

@@ -102,6 +102,11 @@ namespace Ixdaria.Rexcel.Addin.Services.Authentication
 
         private void OnAuthenticationUpdated(IAuthService authService, AuthHeader authHeader)
         {
+            if (authService != GetCurrentAuthService())
+            {
+                return;
+            }
+
             AuthenticationConfiguration.Instance.SetAuthHeader(authHeader);
             AuthenticationReady?.Invoke(this);
         }

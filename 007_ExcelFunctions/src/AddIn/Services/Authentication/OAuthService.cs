@@ -56,7 +56,7 @@ namespace Ixdaria.Rexcel.Addin.Services.Authentication
 
         public void Initialize()
         {
-            BuildAuthenticationWebComponent();
+            GetAuthWebComponent();
             _refreshTokenCode = Configuration.Instance.GetRefreshToken();
             if (!string.IsNullOrEmpty(_refreshTokenCode))
             {
@@ -70,6 +70,8 @@ namespace Ixdaria.Rexcel.Addin.Services.Authentication
 
         public async void Release()
         {
+            _accessToken = null;
+            _isAlreadyLoggedIn = false;
             await StopRefreshTokenJob();
             _refreshTokenCode = null;
             if (_authTaskPane != null)
@@ -197,6 +199,9 @@ namespace Ixdaria.Rexcel.Addin.Services.Authentication
             {
                 Log.Error("ProcessToken error:");
                 Log.Error(ex);
+                _accessToken = null;
+                _isAlreadyLoggedIn = false;
+                AuthenticationStatusChanged?.Invoke(this);
             }
         }
 

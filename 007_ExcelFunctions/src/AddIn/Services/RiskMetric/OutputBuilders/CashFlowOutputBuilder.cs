@@ -58,7 +58,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
                 resultAcc.Insert(0, dateBuckets.Cast<object>().ToArray());
             }
             
-            return parameters.RowDirection ? resultAcc.ToArray() : TransformToRows(resultAcc.ToArray(), parameters.DisplayDates, parameters.DisplayCashflowType);
+            return parameters.RowDirection ? resultAcc.ToArray() : TransformToRows(resultAcc.ToArray(), parameters.DisplayDates && dateBuckets.Count > 0, parameters.DisplayCashflowType);
         }
 
         private static object[][] BuildPortfolioOutput(CashFlowParameters parameters, IEnumerable<CashFlowResponse.CashFlowResult> results)
@@ -87,6 +87,10 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
 
             if (parameters.DisplayDates && dateBuckets.Count > 0)
             {
+                if (parameters.DisplayCashflowType)
+                {
+                    dateBuckets.Insert(0, string.Empty);
+                }
                 resultAcc.Insert(0, dateBuckets.Cast<object>().ToArray());
             }
             
@@ -129,7 +133,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
             // Calculate sums for each date bucket
             var entries =
                 dateBuckets
-                    .Select(currentDate => result.Schedule
+                    .Select(currentDate => (result.Schedule ?? new List<CashFlowResponse.CashFlowScheduleEntry>())
                         .Where(schedule => schedule.PaymentBucket.StartsWith(currentDate))
                         .Select(entry => entry.Value)
                         .ToList()
@@ -144,7 +148,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
             var resultWithoutType = cashFlowTypes.Select(cashFlowType =>
             {
                 var entries = dateBuckets
-                    .Select(currentDate => result.Schedule
+                    .Select(currentDate => (result.Schedule ?? new List<CashFlowResponse.CashFlowScheduleEntry>())
                         .Where(schedule => schedule.PaymentBucket.StartsWith(currentDate) && schedule.Type == cashFlowType)
                         .Select(entry => entry.Value)
                         .ToList()
@@ -253,6 +257,9 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
             // Find the maximum number of columns
             int numCols = input.Max(row => row?.Length ?? 0);
             var result = new List<object[]>();
+
+            // Keep the single-cell rows of the assets in error (they have no label and no values)
+            result.AddRange(data.Where(row => row?.Length == 1 && !(row[0] is string)));
 
             // Process each column (skipping the first, which contains labels)
             for (int col = 1; col < numCols; col++)

@@ -28,7 +28,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
                 case OutputFlag.ScenarioType:
                     return results.SelectMany(scenarioResult =>
                     {
-                        return scenarioResult.Scenarios.Select(scenarioValue => (object)scenarioValue.Value);
+                        return scenarioResult.Scenarios?.Select(scenarioValue => (object)scenarioValue.Value) ?? Enumerable.Empty<object>();
                     }).ToArray();
                 default:
                     return new object[] { };

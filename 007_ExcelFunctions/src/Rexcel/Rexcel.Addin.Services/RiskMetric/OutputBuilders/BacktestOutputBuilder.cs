@@ -27,7 +27,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
 
             var resourcesList = resources.ToList();
 
-            if (backtestsResult.Status.Code != 206 &&
+            if (backtestsResult.Status.Code >= 400 || backtestsResult.Status.Code != 206 &&
                 !UniverseService.Instance.HasElementsOutsideUniverse(resourcesList))
                 return extractedResult.ToArray();
 

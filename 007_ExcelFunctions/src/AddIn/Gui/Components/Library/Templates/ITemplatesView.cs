@@ -34,5 +34,10 @@ namespace Ixdaria.Rexcel.Addin.Gui.Components.Library.Templates
         /// </summary>
         /// <param name="templateName"></param>
         void ShowNewTemplateNotification(string templateName);
+
+        /// <summary>
+        /// Hide the new template notification
+        /// </summary>
+        void HideNewTemplateNotification();
     }
 }
