@@ -297,6 +297,7 @@ namespace Rexcel.Tests
             try
             {
                 ExcelStandIn.Click("portalButton");
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(opened), 10000));
                 Configuration.Instance.SetAuthMethod("OAuth");
                 ExcelStandIn.Click("portalButton");
                 Assert.True(SpinWait.SpinUntil(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 2, 10000));
