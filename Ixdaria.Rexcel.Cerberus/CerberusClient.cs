@@ -32,14 +32,14 @@ namespace Ixdaria.Rexcel.Cerberus
 				);
 			try
 			{
-				var r = (await _httpClient.DoPost<List<string>, JObject>(
-					$"assets/bulk",
+				var bulkAssets = (await _httpClient.DoPost<List<string>, JObject>(
+					"assets/bulk",
 					assetsByIds.Keys.ToList(),
 					true
 				)).Content;
 				foreach (var assetId in assetsByIds.Keys.ToList())
 				{
-					var asset = r[assetId];
+					var asset = bulkAssets[assetId];
 					if (asset != null)
 					{
 						assetsByIds[assetId] = new BulkAssetEntity(

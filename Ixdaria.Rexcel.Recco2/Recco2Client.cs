@@ -75,12 +75,12 @@ namespace Ixdaria.Rexcel.Recco2
         public Task<List<CurrentMeasureResponse>> GetCurrentMeasure(
             string measure, 
             CalculationLevel calculationLevel,
-            IEnumerable<CurrentMeasureRequest> request,
+            IEnumerable<CurrentMeasureRequest> requests,
             bool forceSyncCall = false
         ) {
             return DoPost<CurrentMeasureRequest, CurrentMeasureResponse>(
                 $"current-measures/{measure}/granularities/{calculationLevel.Name}",
-                request,
+                requests,
                 forceSyncCall
             );
         }
@@ -88,42 +88,42 @@ namespace Ixdaria.Rexcel.Recco2
         public Task<List<StressScenarioResponse>> GetStressScenario (
             string measure, 
             CalculationLevel calculationLevel,
-            IEnumerable<StressScenarioRequest> request
+            IEnumerable<StressScenarioRequest> requests
         ) {
             return DoPost<StressScenarioRequest, StressScenarioResponse>(
                 $"stress-scenarios/{measure}/granularities/{calculationLevel.Name}",
-                request
+                requests
             );
         }
 
         public Task<List<StressScenarioResponse>> GetScenarioDistribution (
             string measure, 
             CalculationLevel calculationLevel,
-            IEnumerable<StressScenarioRequest> request
+            IEnumerable<StressScenarioRequest> requests
         ) {
             return DoPost<StressScenarioRequest, StressScenarioResponse>(
                 $"distribution-scenarios/{measure}/granularities/{calculationLevel.Name}",
-                request
+                requests
             );
         }
         
         public Task<List<StressDriverResponse>> GetStressDriver (
             string measure, 
             CalculationLevel calculationLevel,
-            IEnumerable<StressDriverRequest> request
+            IEnumerable<StressDriverRequest> requests
         ) {
             return DoPost<StressDriverRequest, StressDriverResponse>(
                 $"stress-scenarios/{measure}/granularities/{calculationLevel.Name}",
-                request
+                requests
             );
         }
         
         public Task<List<ClassificationResponse>> GetPrc(
-            IEnumerable<PrcRequest> request
+            IEnumerable<PrcRequest> requests
         ) {
             return DoPost<PrcRequest, ClassificationResponse>(
                 "classifications/prc/positions",
-                request
+                requests
             );
         }
         
@@ -228,10 +228,10 @@ namespace Ixdaria.Rexcel.Recco2
             );
         }
 
-        private async Task<List<TResult>> DoPost<TBody, TResult> (string path, IEnumerable<TBody> bodyEnumerable, bool withRtd = false) {
+        private async Task<List<TResult>> DoPost<TBody, TResult> (string path, IEnumerable<TBody> bodyEnumerable, bool forceSyncCall = false) {
             var bodyList = bodyEnumerable.ToList();
             var results = new List<TResult>();
-            var asyncCall = !withRtd && bodyList.Count == 1;
+            var asyncCall = !forceSyncCall && bodyList.Count == 1;
             foreach (var body in bodyList)
             {
                 var result = await DoPost<TBody, TResult>(path, body, asyncCall);

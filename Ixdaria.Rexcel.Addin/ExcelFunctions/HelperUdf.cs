@@ -108,7 +108,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions
 
                 var currentNpvRequest = new CurrentMeasureParameters
                 {
-                    Measure = "npv",
+                    Measure = CurrentMeasureAttribute.Npv,
                     CalculationLevel = CalculationLevel.Positions,
                     Resources = inputAssetsIds.ToAssetResources(),
                     Currency = inputPortfolioCurrency.ToCurrency(),
@@ -194,7 +194,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions
             return ExecuteSafe(() =>
             {
                 var withDescription = inputWithDescription.ToBoolOrNull(Parameters.WithDescription);
-                var shockTypes = inputWithShockTypes.ToBoolOrNull(Parameters.WithShockTypes);
+                var withShockTypes = inputWithShockTypes.ToBoolOrNull(Parameters.WithShockTypes);
 
                 return StressTestsService.Instance.GetStressDrivers().Select(stressDriver =>
                 {
@@ -205,7 +205,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions
                         stressDriverList.Add(stressDriver.Description);
                     }
 
-                    if (shockTypes.HasValue && shockTypes.Value)
+                    if (withShockTypes.HasValue && withShockTypes.Value)
                     {
                         stressDriverList.Add(string.Join(", ", stressDriver.ShockTypes));
                     }
@@ -243,7 +243,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions
                 }
 
                 // Methodology identifiers
-                var outColumns = new List<object> { "Methodology name", prcMethodology.Id };
+                var outName = new List<object> { "Methodology name", prcMethodology.Id };
                 
                 // Methodology bounds
                 var outGrades = new List<object> { "Grade" };
@@ -261,10 +261,10 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions
 
                 if (!showDetails)
                 {
-                    return new[] { outColumns.ToArray(), outPrcs.ToArray(), outGrades.ToArray(), outMinValues.ToArray(), outMaxValues.ToArray() }.ToTable();
+                    return new[] { outName.ToArray(), outPrcs.ToArray(), outGrades.ToArray(), outMinValues.ToArray(), outMaxValues.ToArray() }.ToTable();
                 }
 
-                var noName = new List<object>().ToArray(); // Empty column 
+                var emptyRow = new object[0];
                 var outMeasure = new List<object> { "Measure", prcMethodology.Measure };
                 var outMeasureType = new List<object> { "Measure type", prcMethodology.Context.MeasureType };
                 var outCLevel = new List<object> { "Confidence level", prcMethodology.Context.ConfidenceLevel };
@@ -275,7 +275,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions
 
                 return new[]
                 {
-                    outColumns.ToArray(),
+                    outName.ToArray(),
                     outMeasure.ToArray(),
                     outMeasureType.ToArray(),
                     outCLevel.ToArray(),
@@ -283,7 +283,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions
                     outScenarioType.ToArray(),
                     outHorizon.ToArray(),
                     outIsDefault.ToArray(),
-                    noName,
+                    emptyRow,
                     outPrcs.ToArray(),
                     outGrades.ToArray(),
                     outMinValues.ToArray(),
@@ -320,10 +320,10 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions
                     throw new RexcelKnownException($"Methodology with currency {inputMethodologyCurrency} was not found. The fallback methodology is {fallbackMethodology.Currency}");
                 }
                 
-                var noName = new List<object>().ToArray(); // Empty column 
+                var emptyRow = new object[0];
 
                 // Methodology identifiers
-                var outColumns = new List<object> { "Methodology currency", prgMethodology.Currency };
+                var outCurrency = new List<object> { "Methodology currency", prgMethodology.Currency };
                 var outMeasure = new List<object> { "Measure", prgMethodology.Measure };
                 var outMeasureType = new List<object> { "Measure type", prgMethodology.Context.MeasureType };
                 var outCLevel = new List<object> { "Confidence level", prgMethodology.Context.ConfidenceLevel };
@@ -334,25 +334,25 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions
                 var outIsDefault = new List<object> { "Default", prgMethodology.Default };
                 
                 // Methodology bounds
-                var outGrades = new List<object> { "PRGs" };
-                var outValues = new List<object> { "Grade" };
-                var outPoints = new List<object> { "Value" };
+                var outPrgs = new List<object> { "PRGs" };
+                var outGrades = new List<object> { "Grade" };
+                var outValues = new List<object> { "Value" };
 
                 // Setting bounds
-                foreach (var pb in prgMethodology.Bounds.Points)
+                foreach (var point in prgMethodology.Bounds.Points)
                 {
-                    outValues.Add(Math.Round(pb.Grade*10)/10.0);
-                    outPoints.Add(Math.Round(pb.Value * 1000) / 1000.0);
+                    outGrades.Add(Math.Round(point.Grade*10)/10.0);
+                    outValues.Add(Math.Round(point.Value * 1000) / 1000.0);
                 }
 
                 if (!showDetails)
                 {
-                    return new[] {outColumns.ToArray(),outGrades.ToArray(),outValues.ToArray(),outPoints.ToArray() }.ToTable();
+                    return new[] {outCurrency.ToArray(),outPrgs.ToArray(),outGrades.ToArray(),outValues.ToArray() }.ToTable();
                 }
 
                 return new[]
                     {
-                        outColumns.ToArray(),
+                        outCurrency.ToArray(),
                         outMeasure.ToArray(),
                         outMeasureType.ToArray(),
                         outCLevel.ToArray(),
@@ -361,10 +361,10 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions
                         outScenarioType.ToArray(),
                         outHorizon.ToArray(),
                         outIsDefault.ToArray(),
-                        noName,
+                        emptyRow,
+                        outPrgs.ToArray(),
                         outGrades.ToArray(),
-                        outValues.ToArray(),
-                        outPoints.ToArray()
+                        outValues.ToArray()
                     }.ToTable();
             });
         }

@@ -229,14 +229,14 @@ namespace Ixdaria.Rexcel.Addin.Gui
                 }
 
                 var className = typeof(T).Name;
-                if (!windowsForHWnd.TryGetValue(className, out var windowVisible))
+                if (!windowsForHWnd.TryGetValue(className, out var window))
                 {
-                    windowVisible = new T();
-                    windowsForHWnd.Add(className, windowVisible);
+                    window = new T();
+                    windowsForHWnd.Add(className, window);
                 }
 
-                windowVisible.BeforeShow();
-                windowVisible.Show();
+                window.BeforeShow();
+                window.Show();
             }
 
             #endregion

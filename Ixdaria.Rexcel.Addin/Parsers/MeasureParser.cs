@@ -5,9 +5,9 @@ namespace Ixdaria.Rexcel.Addin.Parsers
 {
     public static class MeasureParser
     {
-        public static string Parse(object measure, ElExcelArgumentAttribute attributeParameter = default)
+        public static string Parse(object measure, ElExcelArgumentAttribute parameterAttribute = default)
         {
-            ExcelUtils.CheckMandatoryParameter(measure, attributeParameter ?? Parameters.Measure);
+            ExcelUtils.CheckMandatoryParameter(measure, parameterAttribute ?? Parameters.Measure);
 
             return measure.ToString()?.Trim();
         }

@@ -7,12 +7,12 @@ namespace Ixdaria.Rexcel.Addin.Parsers
 {
     public static class StressScenarioTypeParser
     {
-        private static readonly Dictionary<string, StressScenarioType> StressScenarios =
+        private static readonly Dictionary<string, StressScenarioType> StressScenarioTypes =
             new Dictionary<string, StressScenarioType>
             {
-                {"historical", StressScenarioType.Historical},
-                {"propagated", StressScenarioType.Propagated},
-                {"simple", StressScenarioType.Simple}
+                {StressScenarioType.Historical.Name, StressScenarioType.Historical},
+                {StressScenarioType.Propagated.Name, StressScenarioType.Propagated},
+                {StressScenarioType.Simple.Name, StressScenarioType.Simple}
             };
 
         public static StressScenarioType Parse(object rawValue)
@@ -22,9 +22,9 @@ namespace Ixdaria.Rexcel.Addin.Parsers
             var value = rawValue.ToString().Trim().ToLowerInvariant();
 
 
-            if(StressScenarios.TryGetValue(value, out var stressScenario))
+            if(StressScenarioTypes.TryGetValue(value, out var stressScenarioType))
             {
-                return stressScenario;
+                return stressScenarioType;
             }
 
             throw new InvalidParameterException(Parameters.StressScenarioType, rawValue.ToString());

@@ -11,7 +11,7 @@ namespace Ixdaria.Rexcel.Addin.Parsers
         {
             if (ExcelUtils.IsEmpty(allTaxons))
             {
-                ExcelUtils.ThrowMissingParameter(Parameters.TaxonsAttribute); 
+                ExcelUtils.ThrowMissingParameter(Parameters.Taxons); 
             }
 
             switch (allTaxons)
@@ -24,7 +24,7 @@ namespace Ixdaria.Rexcel.Addin.Parsers
                         new List<TaxonItem> { new TaxonItem("0", singleTaxon) }
                     };
                 default:
-                    throw new AttributeException("Taxons parameter is invalid", null, Parameters.TaxonsAttribute);
+                    throw new AttributeException("Taxons parameter is invalid", null, Parameters.Taxons);
             }
         }
 

@@ -64,7 +64,7 @@ namespace Ixdaria.Rexcel.Common.Utils
             var properties = new Dictionary<string, object>();
             foreach (dynamic property in workbook.CustomDocumentProperties)
             {
-                properties[(string)property.Name] = (object)property.Value;
+                properties[(string)property.Name] = property.Value;
             }
 
             if (!properties.TryGetValue(NameProperty, out var name))

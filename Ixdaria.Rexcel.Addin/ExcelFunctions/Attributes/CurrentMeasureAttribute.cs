@@ -17,16 +17,16 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes
             "The measure to compute",
             allowedValues: new[]
             {
-                "npv",
-                "cva",
-                "delta",
-                "gamma",
-                "theta",
-                "vega",
-                "convexity",
-                "DV01",
-                "CS01",
-                "duration"
+                Npv,
+                Cva,
+                Delta,
+                Gamma,
+                Theta,
+                Vega,
+                Convexity,
+                Dv01,
+                Cs01,
+                Duration
             })
         { }
     }

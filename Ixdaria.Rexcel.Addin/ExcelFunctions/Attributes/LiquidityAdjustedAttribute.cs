@@ -1,3 +1,5 @@
+using Ixdaria.Rexcel.Addin.Services;
+
 namespace Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes
 {
     public class LiquidityAdjustedAttribute : ElExcelArgumentAttribute
@@ -5,6 +7,6 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes
         public LiquidityAdjustedAttribute() : base("LiquidityAdjusted",
             "Specify whether the risk measure should take into account liquidity risk",
             optional: true,
-            defaultValue: false.ToString()) { }
+            defaultValue: Defaults.LiquidityAdjusted.ToString()) { }
     }
 }

@@ -47,7 +47,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes
         public static readonly StressDriverIdAttribute StressDriverId = new StressDriverIdAttribute();
         public static readonly StressMeasureAttribute StressMeasure = new StressMeasureAttribute();
         public static readonly TimeHorizonAttribute TimeHorizon = new TimeHorizonAttribute();
-        public static readonly TaxonsAttribute TaxonsAttribute = new TaxonsAttribute();
+        public static readonly TaxonsAttribute Taxons = new TaxonsAttribute();
         public static readonly WeightsAttribute WeightsWithoutSumValidation = new WeightsAttribute(false);
         public static readonly WeightsAttribute Weights = new WeightsAttribute();
         public static readonly YieldMeasureAttribute YieldMeasure = new YieldMeasureAttribute();

@@ -1,3 +1,5 @@
+using Ixdaria.Rexcel.Addin.Services;
+
 namespace Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes
 {
     public class RiskHorizonAttribute : ElExcelArgumentAttribute
@@ -5,6 +7,6 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes
         public RiskHorizonAttribute() : base("RiskHorizon",
             "The time interval (in business days) over which the risks are estimated (i.e. between now and now + risk-horizon)",
             optional: true,
-            defaultValue: (10).ToString()) { }
+            defaultValue: Defaults.RiskHorizon.ToString()) { }
     }
 }

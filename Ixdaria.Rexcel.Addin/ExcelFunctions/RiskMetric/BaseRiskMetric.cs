@@ -10,7 +10,6 @@ using log4net;
 using static Ixdaria.Rexcel.Addin.Extensions.InputExtensions;
 using static Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes.Parameters;
 using static Ixdaria.Rexcel.Addin.Utils.ExcelUtils;
-using Type = System.Type;
 
 #endregion
 
@@ -57,9 +56,9 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
                     AmountScheme = (isWeighted ? AmountScheme.Weight : AmountScheme.Quantity)
                 };
 
-                var array = RiskMetricService.GetRiskMeasure(parameters).Result;
+                var results = RiskMetricService.GetRiskMeasure(parameters).Result;
 
-                return parameters.CalculationLevel.IsPortfolio() ? array.ToRow() : array.ToColumn();
+                return parameters.CalculationLevel.IsPortfolio() ? results.ToRow() : results.ToColumn();
             });
         }
 
@@ -88,9 +87,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
                     ShowAggregatedWeights = inputShowAggregatedWeights.ToBoolOrNull(ShowAggregatedWeights)
                 };
 
-                var array = RiskMetricService.GetRiskMeasureTaxons(parameters).Result;
-
-                return array;
+                return RiskMetricService.GetRiskMeasureTaxons(parameters).Result;
             });
         }
 
@@ -110,9 +107,9 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
                     AmountScheme = (isWeighted ? AmountScheme.Weight : AmountScheme.Quantity)
                 };
 
-                var array = RiskMetricService.GetCurrentMeasure(parameters).Result;
+                var results = RiskMetricService.GetCurrentMeasure(parameters).Result;
 
-                return parameters.CalculationLevel.IsPortfolio() ? array.ToRow() : array.ToColumn();
+                return parameters.CalculationLevel.IsPortfolio() ? results.ToRow() : results.ToColumn();
             });
         }
 
@@ -135,9 +132,9 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
                     AmountScheme = (isWeighted ? AmountScheme.Weight : AmountScheme.Quantity)
                 };
 
-                var array = RiskMetricService.GetStressScenario(parameters).Result;
+                var results = RiskMetricService.GetStressScenario(parameters).Result;
 
-                return parameters.CalculationLevel.IsPortfolio() ? array.ToRow() : array.ToColumn();
+                return parameters.CalculationLevel.IsPortfolio() ? results.ToRow() : results.ToColumn();
             });
         }
 
@@ -164,9 +161,9 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
                     AmountScheme = (isWeighted ? AmountScheme.Weight : AmountScheme.Quantity)
                 };
 
-                var array = RiskMetricService.GetScenarioDistribution(parameters).Result;
+                var results = RiskMetricService.GetScenarioDistribution(parameters).Result;
 
-                return isRow?.ToBoolOrNull(IsRow) ?? false ? array.ToRow() : array.ToColumn();
+                return isRow?.ToBoolOrNull(IsRow) ?? false ? results.ToRow() : results.ToColumn();
             });
         }
 
@@ -192,9 +189,9 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
                     AmountScheme = (isWeighted ? AmountScheme.Weight : AmountScheme.Quantity)
                 };
 
-                var array = RiskMetricService.GetStressDriver(parameters).Result;
+                var results = RiskMetricService.GetStressDriver(parameters).Result;
 
-                return parameters.CalculationLevel.IsPortfolio() ? array.ToRow() : array.ToColumn();
+                return parameters.CalculationLevel.IsPortfolio() ? results.ToRow() : results.ToColumn();
             });
         }
 
@@ -228,9 +225,9 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
                     AmountScheme = (isWeighted ? AmountScheme.Weight : AmountScheme.Quantity)
                 };
 
-                var array = RiskMetricService.GetBenchmarkMeasure(parameters).Result;
+                var results = RiskMetricService.GetBenchmarkMeasure(parameters).Result;
 
-                return parameters.CalculationLevel.IsPortfolio() ? array.ToRow() : array.ToColumn();
+                return parameters.CalculationLevel.IsPortfolio() ? results.ToRow() : results.ToColumn();
             });
         }
 
@@ -274,9 +271,9 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
                     AmountScheme = (isWeighted ? AmountScheme.Weight : AmountScheme.Quantity)
                 };
 
-                var array = RiskMetricService.GetPerformanceMeasure(parameters).Result;
+                var results = RiskMetricService.GetPerformanceMeasure(parameters).Result;
 
-                return parameters.CalculationLevel.IsPortfolio() ? array.ToRow() : array.ToColumn();
+                return parameters.CalculationLevel.IsPortfolio() ? results.ToRow() : results.ToColumn();
             });
         }
 

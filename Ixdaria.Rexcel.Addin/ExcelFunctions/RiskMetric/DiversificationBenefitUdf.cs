@@ -50,7 +50,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
         }
 
         private static object[,] CalculateDiversificationBenefit(object inputMeasure, object[] inputAssetsIds,
-            object[] inputAmount, object[] inputPrices, object inputCurrency, object inputRiskHorizon,
+            object[] inputAmounts, object[] inputPrices, object inputCurrency, object inputRiskHorizon,
             object inputConfidenceLevel, object inputScenarioType, object inputAnnualized, bool isWeighted)
         {
             return ExecuteSafe(() =>
@@ -61,8 +61,8 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
                 var currency = inputCurrency.ToCurrency(true);
 
                 var weights = isWeighted
-                    ? inputAmount.ToWeights()
-                    : ConvertToWeights(assets, inputAmount.ToQuantities(), currency, inputPrices.ToPrices());
+                    ? inputAmounts.ToWeights()
+                    : ConvertToWeights(assets, inputAmounts.ToQuantities(), currency, inputPrices.ToPrices());
 
                 var parameters = new RiskMeasureParameters
                 {
@@ -150,7 +150,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
         {
             var parameters = new CurrentMeasureParameters
             {
-                Measure = "npv",
+                Measure = CurrentMeasureAttribute.Npv,
                 CalculationLevel = CalculationLevel.Positions,
                 Resources = assets,
                 Currency = currency,
@@ -165,7 +165,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
                     throw exception;
                 }
 
-                return currentNpv is double ? (double) currentNpv : 0;
+                return currentNpv is double npv ? npv : 0;
             }).ToList();
         }
 
@@ -203,9 +203,8 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
                 throw exception;
             }
 
-            if (result[0] is double)
+            if (result[0] is double value)
             {
-                var value = (double) result[0];
                 return new RiskResult(value, result[1].Equals(Partial));
             }
 

@@ -156,12 +156,12 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
         {
             return ExecuteSafe((() =>
             {
-                var resource = new PrcParameters()
+                var parameters = new PrcParameters()
                 {
                     Resources = inputAssetsIds.ToAssetResources(),
                     Methodology = ExcelUtils.IsEmpty(inputMethodology) ? null : inputMethodology.ToString()
                 };
-                return RiskMetricService.GetPrc(resource).Result.ToColumn();
+                return RiskMetricService.GetPrc(parameters).Result.ToColumn();
             }));
         }
 
@@ -270,7 +270,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [Annualized] object inputAnnualized
         )
         {
-            return ElRiskMeasure("es", inputCalculationLevel, inputAssetsIds,
+            return ElRiskMeasure(RiskMeasureAttribute.Es, inputCalculationLevel, inputAssetsIds,
                 inputQuantities, inputCurrency, inputRiskHorizon, inputConfidenceLevel, inputScenarioType,
                 inputMeasureType, inputAnnualized,null);
         }
@@ -302,7 +302,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [Annualized] object inputAnnualized  
         )
         {
-            return ElRiskMeasure("var", inputCalculationLevel, inputAssetsIds, inputQuantities,
+            return ElRiskMeasure(RiskMeasureAttribute.Var, inputCalculationLevel, inputAssetsIds, inputQuantities,
                 inputCurrency, inputRiskHorizon, inputConfidenceLevel, inputScenarioType, inputMeasureType,
                 inputAnnualized, null);
         }
@@ -331,7 +331,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [Annualized] object inputAnnualized
         )
         {
-            return ElRiskMeasure("volatility", inputCalculationLevel, inputAssetsIds,
+            return ElRiskMeasure(RiskMeasureAttribute.Volatility, inputCalculationLevel, inputAssetsIds,
                 inputQuantities, inputCurrency, inputRiskHorizon, null,
                 inputScenarioType, inputMeasureType, inputAnnualized, null);
         }
@@ -349,7 +349,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [Currency(false)] object inputCurrency
         )
         {
-            return ElCurrentMeasure("npv", 
+            return ElCurrentMeasure(CurrentMeasureAttribute.Npv, 
                 CalculationLevel.Positions.Name,
                 inputAssetsIds, null,
                 inputCurrency,
@@ -423,7 +423,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [Currency(false)] object inputCurrency,
             [MeasureType] object inputMeasureType)
         {
-            return ElStressScenario("pnl", inputCalculationLevel, inputScenarioId, inputAssetsIds,
+            return ElStressScenario(StressMeasureAttribute.Pnl, inputCalculationLevel, inputScenarioId, inputAssetsIds,
                 inputQuantities, inputCurrency, inputMeasureType);
         }
         
@@ -451,7 +451,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [Currency(false)] object inputCurrency,
             [MeasureType] object inputMeasureType)
         {
-            return ElStressDriver("pnl", inputCalculationLevel, inputStressDriverId,
+            return ElStressDriver(StressMeasureAttribute.Pnl, inputCalculationLevel, inputStressDriverId,
                 inputShockType, inputShockValue, inputAssetsIds, inputQuantities, inputCurrency, inputMeasureType);
         }
         /// <summary>
@@ -521,7 +521,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [ConfidenceLevel] object inputConfidenceLevel,
             [Annualized] object inputAnnualized)
         {
-            return ElBenchmarkMeasure("tracking-error", inputAssetsIds, inputQuantities, 
+            return ElBenchmarkMeasure(BenchmarkMeasureAttribute.TrackingError, inputAssetsIds, inputQuantities, 
                 inputBenchmarkAssetIds, inputBenchmarkAmountScheme, inputBenchmarkAmounts, inputCurrency, 
                 inputRiskHorizon, inputScenarioType, inputConfidenceLevel, inputAnnualized);
         }
@@ -554,7 +554,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [ConfidenceLevel] object inputConfidenceLevel,
             [Annualized] object inputAnnualized)
         {
-            return ElBenchmarkMeasure("beta", inputAssetsIds, inputQuantities,
+            return ElBenchmarkMeasure(BenchmarkMeasureAttribute.Beta, inputAssetsIds, inputQuantities,
                 inputBenchmarkAssetIds, inputBenchmarkAmountScheme, inputBenchmarkAmounts, inputCurrency,inputRiskHorizon, 
                 inputScenarioType, inputConfidenceLevel, inputAnnualized);
         }
@@ -587,7 +587,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [ConfidenceLevel] object inputConfidenceLevel,
             [Annualized] object inputAnnualized)
         {
-            return ElBenchmarkMeasure("l2-distance", inputAssetsIds, inputQuantities, 
+            return ElBenchmarkMeasure(BenchmarkMeasureAttribute.L2Distance, inputAssetsIds, inputQuantities, 
                 inputBenchmarkAssetIds, inputBenchmarkAmountScheme, inputBenchmarkAmounts, inputCurrency, 
                 inputRiskHorizon, inputScenarioType, inputConfidenceLevel, inputAnnualized);
         }

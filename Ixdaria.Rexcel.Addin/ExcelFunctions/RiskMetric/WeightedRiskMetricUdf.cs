@@ -1,6 +1,4 @@
 using Ixdaria.Rexcel.Addin.ExcelFunctions.Attributes;
-using Ixdaria.Rexcel.Copernic;
-using Ixdaria.Rexcel.Http;
 using Ixdaria.Rexcel.Recco2.Enums;
 
 namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
@@ -92,7 +90,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [ScenarioType] object inputScenarioType,
             [Annualized] object inputAnnualized)
         {
-            return EwrRiskMeasure("volatility", inputCalculationLevel, inputAssetsIds, inputWeights,
+            return EwrRiskMeasure(RiskMeasureAttribute.Volatility, inputCalculationLevel, inputAssetsIds, inputWeights,
                 inputCurrency, inputRiskHorizon, null, inputScenarioType, inputAnnualized, null, null);
         }
 
@@ -107,7 +105,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [ScenarioType] object inputScenarioType,
             [Annualized] object inputAnnualized)
         {
-            return EwrRiskMeasure("var", inputCalculationLevel, inputAssetsIds, inputWeights,
+            return EwrRiskMeasure(RiskMeasureAttribute.Var, inputCalculationLevel, inputAssetsIds, inputWeights,
                 inputCurrency, inputRiskHorizon, inputConfidenceLevel, inputScenarioType, inputAnnualized, null, null);
         }
 
@@ -123,7 +121,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [ScenarioType] object inputScenarioType,
             [Annualized] object inputAnnualized)
         {
-            return EwrRiskMeasure("es", inputCalculationLevel, inputAssetsIds, inputWeights,
+            return EwrRiskMeasure(RiskMeasureAttribute.Es, inputCalculationLevel, inputAssetsIds, inputWeights,
                 inputCurrency, inputRiskHorizon, inputConfidenceLevel, inputScenarioType, inputAnnualized, null, null);
         }
 
@@ -179,7 +177,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [Weights] object[] inputWeights,
             [Currency(false)] object inputCurrency)
         {
-            return EwrStressScenario("pnl", inputCalculationLevel, inputScenarioId,
+            return EwrStressScenario(StressMeasureAttribute.Pnl, inputCalculationLevel, inputScenarioId,
                 inputAssetsIds,
                 inputWeights, inputCurrency);
         }
@@ -194,7 +192,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [Weights] object[] inputWeights,
             [Currency(false)] object inputCurrency)
         {
-            return EwrStressDriver("pnl", inputCalculationLevel,
+            return EwrStressDriver(StressMeasureAttribute.Pnl, inputCalculationLevel,
                 inputStressDriverId, inputShockType, inputShockValue, inputAssetsIds,
                 inputWeights, inputCurrency);
         }
@@ -233,7 +231,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [ConfidenceLevel] object inputConfidenceLevel,
             [Annualized] object inputAnnualized)
         {
-            return EwrBenchmarkMeasure("tracking-error", inputAssetsIds, inputWeights, inputBenchmarkAssetIds,
+            return EwrBenchmarkMeasure(BenchmarkMeasureAttribute.TrackingError, inputAssetsIds, inputWeights, inputBenchmarkAssetIds,
                 inputBenchmarkAmountScheme, inputBenchmarkAmounts, inputCurrency, inputRiskHorizon, inputScenarioType,
                 inputConfidenceLevel, inputAnnualized, null, null);
         }
@@ -251,7 +249,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [ConfidenceLevel] object inputConfidenceLevel,
             [Annualized] object inputAnnualized)
         {
-            return EwrBenchmarkMeasure("beta", inputAssetsIds, inputWeights, inputBenchmarkAssetIds,
+            return EwrBenchmarkMeasure(BenchmarkMeasureAttribute.Beta, inputAssetsIds, inputWeights, inputBenchmarkAssetIds,
                 inputBenchmarkAmountScheme, inputBenchmarkAmounts, inputCurrency, inputRiskHorizon, inputScenarioType,
                 inputConfidenceLevel, inputAnnualized, null, null);
         }
@@ -269,7 +267,7 @@ namespace Ixdaria.Rexcel.Addin.ExcelFunctions.RiskMetric
             [ConfidenceLevel] object inputConfidenceLevel,
             [Annualized] object inputAnnualized)
         {
-            return EwrBenchmarkMeasure("l2-distance", inputAssetsIds, inputWeights, inputBenchmarkAssetIds,
+            return EwrBenchmarkMeasure(BenchmarkMeasureAttribute.L2Distance, inputAssetsIds, inputWeights, inputBenchmarkAssetIds,
                 inputBenchmarkAmountScheme, inputBenchmarkAmounts, inputCurrency, inputRiskHorizon, inputScenarioType,
                 inputConfidenceLevel, inputAnnualized, null, null);
         }

@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
-using Bitmap = System.Drawing.Bitmap;
-using Image = System.Drawing.Image;
 
 namespace Ixdaria.Rexcel.Addin.Gui.Helpers
 {

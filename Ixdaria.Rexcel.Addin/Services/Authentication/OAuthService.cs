@@ -11,7 +11,6 @@ using log4net;
 using Newtonsoft.Json;
 using Quartz;
 using Quartz.Impl;
-using TaskTupple = System.Threading.Tasks.Task<Auth0.AuthenticationApi.Models.AccessTokenResponse>;
 
 namespace Ixdaria.Rexcel.Addin.Services.Authentication
 {
@@ -24,7 +23,7 @@ namespace Ixdaria.Rexcel.Addin.Services.Authentication
 
         public delegate void AuthenticationStatusEventHandler(IAuthService sender);
 
-        private readonly Auth0.AuthenticationApi.AuthenticationApiClient _authenticationApiClient;
+        private readonly AuthenticationApiClient _authenticationApiClient;
 
         private readonly string _authDomain;
 
@@ -173,7 +172,7 @@ namespace Ixdaria.Rexcel.Addin.Services.Authentication
                 .ContinueWith(ProcessToken);
         }
 
-        private void ProcessToken(TaskTupple accessTokenResponseTask)
+        private void ProcessToken(Task<AccessTokenResponse> accessTokenResponseTask)
         {
             try
             {

@@ -23,9 +23,9 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
             Currency currency = null,
             AmountScheme amountScheme = null, int? positionsLimit = null)
         {
-            var partPositions = BuildPositions(resources, amounts, amountScheme).ToList().Batch(positionsLimit).Select(i => i.ToList());
+            var positionBatches = BuildPositions(resources, amounts, amountScheme).ToList().Batch(positionsLimit).Select(batch => batch.ToList());
 
-            foreach (var positions in partPositions)
+            foreach (var positions in positionBatches)
             {
                 yield return new Portfolio
                 {
@@ -108,7 +108,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
                 {
                     throw new AttributeException(
                         $"Position {asset} must have a taxon value for all taxonomies.",
-                        null, ExcelFunctions.Attributes.Parameters.TaxonsAttribute, null);
+                        null, ExcelFunctions.Attributes.Parameters.Taxons, null);
                 }
 
                 taxonList.Add(taxonItem);
@@ -128,7 +128,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
             if (index >= allTaxons.Count || !CheckNonNullTaxons(allTaxons[index]))
             {
                 throw new AttributeException($"Taxons are missing for position {position.Asset}",
-                    null, ExcelFunctions.Attributes.Parameters.TaxonsAttribute, null);
+                    null, ExcelFunctions.Attributes.Parameters.Taxons, null);
             }
 
             return allTaxons[index];
@@ -156,9 +156,9 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
             return amountScheme == null || amountScheme.Equals(AmountScheme.Quantity);
         }
 
-        private static bool IsMetalResource(this AssetResource metalUnit)
+        private static bool IsMetalResource(this AssetResource resource)
         {
-            return metalUnit != null && metalUnit.IsMetal();
+            return resource != null && resource.IsMetal();
         }
         
         private static IEnumerable<IEnumerable<T>> Batch<T>(this List<T> items ,int? maxItems)

@@ -82,7 +82,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
             var currentMeasureResponses = await _recco2Client.GetCurrentMeasure(
                 measure: parameters.Measure,
                 calculationLevel: parameters.CalculationLevel,
-                request: parameters.ToCurrentMeasureRequests(),
+                requests: parameters.ToCurrentMeasureRequests(),
                 forceSyncCall
             );
 
@@ -98,7 +98,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
             var stressScenarioResponses = await _recco2Client.GetStressScenario(
                 measure: listParameters.Measure,
                 calculationLevel: listParameters.CalculationLevel,
-                request: listParameters.ToStressScenarioRequests()
+                requests: listParameters.ToStressScenarioRequests()
             );
 
             return StressScenarioOutputBuilder.BuildOutput(
@@ -115,7 +115,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
             var stressScenarioResponses = await _recco2Client.GetScenarioDistribution(
                 measure: filterParameters.Measure,
                 calculationLevel: filterParameters.CalculationLevel,
-                request: filterParameters.ToStressScenarioRequests()
+                requests: filterParameters.ToStressScenarioRequests()
             );
 
             return StressScenarioOutputBuilder.BuildOutput(
@@ -132,7 +132,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
             var stressDriverResponses = await _recco2Client.GetStressDriver(
                 measure: listParameters.Measure,
                 calculationLevel: listParameters.CalculationLevel,
-                request: listParameters.ToStressDriverRequests()
+                requests: listParameters.ToStressDriverRequests()
             );
 
             return MetricOutputBuilder.BuildOutput(
@@ -150,7 +150,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
         public async Task<object[]> GetPrc(PrcParameters parameters)
         {
             var classificationResponses = await _recco2Client.GetPrc(
-                request: parameters.ToPrcRequests()
+                requests: parameters.ToPrcRequests()
             );
 
             return MetricOutputBuilder.BuildPositionsOutput(
@@ -202,11 +202,11 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric
 
         public async Task<object[][]> GetRiskFactorsExposures(RiskFactorsExposuresParameters parameters)
         {
-            var resultsResponses = await _recco2Client.GetRiskFactorsExposures(
+            var riskFactorsExposuresResponses = await _recco2Client.GetRiskFactorsExposures(
                 calculationLevel: parameters.CalculationLevel,
                 requests: parameters.ToRiskFactorsExposuresRequests());
 
-            var results = resultsResponses.AggregateResults(r => r.Results);
+            var results = riskFactorsExposuresResponses.AggregateResults(r => r.Results);
             return parameters.AggregatedView
                 ? RiskFactorsExposuresOutputBuilder.BuildAggregatedOutput(parameters.Resources, results, parameters.AddHeaderRow)
                 : RiskFactorsExposuresOutputBuilder.BuildDetailedOutput(parameters.Resources, results, parameters.ExposureTypes);

@@ -67,9 +67,9 @@ namespace Ixdaria.Rexcel.Addin.Services.Universe
 		{
 			lock (AssetsToSynchronize)
 			{
-				var returnValue = new HashSet<string>(AssetsToSynchronize);
+				var assets = new HashSet<string>(AssetsToSynchronize);
 				AssetsToSynchronize.Clear();
-				return returnValue;
+				return assets;
 			}
 		}
 

@@ -4,7 +4,7 @@ using Ixdaria.Rexcel.Common.Asset;
 namespace Ixdaria.Rexcel.Addin.Services.Universe
 {
     /// <summary>
-    /// Collects and manages in-memory local cache of the universe service in Toolchain Service
+    /// Collects and manages in-memory local cache of the user's universe held by the Copernic API
     /// </summary>
     public interface IUniverseManager : IDisposable
     {

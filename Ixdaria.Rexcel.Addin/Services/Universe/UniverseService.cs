@@ -57,12 +57,12 @@ namespace Ixdaria.Rexcel.Addin.Services.Universe
 		{
 			if (!_limiterEnabled || string.IsNullOrEmpty(assetResource?.Resource)) return true;
 
-			var returnValue = UniverseManager.IsInUniverse(assetResource);
+			var isInUniverse = UniverseManager.IsInUniverse(assetResource);
 
-			if (!returnValue & throwExceptionIfNotFound)
+			if (!isInUniverse && throwExceptionIfNotFound)
 				throw new AssetNotFoundInUniverseException(assetResource.Resource);
 
-			return returnValue;
+			return isInUniverse;
 		}
 
 		public bool HasElementsOutsideUniverse(IEnumerable<AssetResource> assets)

@@ -7,7 +7,7 @@ namespace Ixdaria.Rexcel.Addin.Gui.Components.ErrorHelper
 {
   public class ChangeEvent
   {
-    private const int MinimalTime = 1000000;
+    private const int MaxTimeDifference = 1000000;
     private readonly List<Error> _errors;
     private readonly long _eventTimestamp;
 
@@ -37,7 +37,7 @@ namespace Ixdaria.Rexcel.Addin.Gui.Components.ErrorHelper
 
     private bool HasSameTime(ChangeEvent changeEvent)
     {
-      return changeEvent._eventTimestamp - _eventTimestamp <= MinimalTime;
+      return changeEvent._eventTimestamp - _eventTimestamp <= MaxTimeDifference;
     }
   }
 }

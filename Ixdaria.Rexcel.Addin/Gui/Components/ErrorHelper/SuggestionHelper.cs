@@ -17,8 +17,8 @@ namespace Ixdaria.Rexcel.Addin.Gui.Components.ErrorHelper
 
             return allowedValues.Select(allowedValue =>
                 new {Suggestion = allowedValue, Distance = ComputeLevenshteinDistance(value.ToLower(), allowedValue.ToLower())})
-                .Where(o => o.Distance <= MaxDistance)
-                .OrderBy(key => key.Distance)
+                .Where(candidate => candidate.Distance <= MaxDistance)
+                .OrderBy(candidate => candidate.Distance)
                 .FirstOrDefault()?.Suggestion;
         }
 

@@ -88,7 +88,7 @@ namespace Ixdaria.Rexcel.Addin.Gui.Components.ErrorHelper
             SetCurrentWorksheet(worksheet, false);
         }
 
-        private void ShowErrorIfExist(string cellAddress)
+        private void ShowErrorIfExists(string cellAddress)
         {
             var error = _currentWorksheetErrorContext.GetError(cellAddress);
             if (error != null)
@@ -128,7 +128,7 @@ namespace Ixdaria.Rexcel.Addin.Gui.Components.ErrorHelper
         private void OnNavigationClick(object sender, int index)
         {
             var address = _currentWorksheetErrorContext.GetCellAddressByIndex(index - 1);
-            ShowErrorIfExist(address);
+            ShowErrorIfExists(address);
             DisplayedErrorChanged?.Invoke(this, address);
         }
 

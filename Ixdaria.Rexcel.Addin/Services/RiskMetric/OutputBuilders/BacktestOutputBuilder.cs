@@ -77,9 +77,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
 
         private static IEnumerable<object[]> ToObjectList(this object obj)
         {
-            var list = new List<object[]>();
-            list.Add(new object[] { obj });
-            return list;
+            return new List<object[]> { new object[] { obj } };
         }
     }
 }

@@ -145,7 +145,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
 
         private static IEnumerable<object[]> ExtractResultWithTypes(CashFlowResponse.CashFlowResult result, IEnumerable<string> dateBuckets, IEnumerable<string> cashFlowTypes)
         {
-            var resultWithoutType = cashFlowTypes.Select(cashFlowType =>
+            var rowsByType = cashFlowTypes.Select(cashFlowType =>
             {
                 var entries = dateBuckets
                     .Select(currentDate => (result.Schedule ?? new List<CashFlowResponse.CashFlowScheduleEntry>())
@@ -160,7 +160,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
                 return entries.ToArray();
             });
 
-            return resultWithoutType.ToList();
+            return rowsByType.ToList();
         }
 
         private static IEnumerable<string> GenerateDateBuckets(DateTime? start, DateTime? end, CashFlowTimeAggregation timeAggregation)

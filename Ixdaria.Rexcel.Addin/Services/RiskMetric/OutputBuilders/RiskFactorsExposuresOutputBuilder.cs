@@ -12,7 +12,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
 {
 	public static class RiskFactorsExposuresOutputBuilder
 	{
-		private static readonly object[] AggreagatedHeader = { "RiskFreeZCBonds", "RiskyZCBonds", "Underlyings", "Cash" };
+		private static readonly object[] AggregatedHeader = { "RiskFreeZCBonds", "RiskyZCBonds", "Underlyings", "Cash" };
 
 		public static object[][] BuildAggregatedOutput(IEnumerable<AssetResource> resources, IEnumerable<RiskFactorsExposuresResult> results, bool addHeaderRow)
 		{
@@ -21,7 +21,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
 
 			if (addHeaderRow)
 			{
-				outputs.Insert(index: 0, AggreagatedHeader);
+				outputs.Insert(index: 0, AggregatedHeader);
 			}
 
 			return outputs.ToArray();
@@ -80,7 +80,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
 			}
 
 			return UniverseService.Instance.IsInUniverse(assetResource)
-				? ((object)ExcelDna.Integration.ExcelError.ExcelErrorNA).ToObjectArray()
+				? ExcelDna.Integration.ExcelError.ExcelErrorNA.ToObjectArray()
 				: new AssetNotFoundInUniverseException(assetResource.Resource).ToObjectArray();
 		}
 
@@ -88,15 +88,15 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
 		{
 			if (result.Status.Code != 200)
 			{
-				return (new ServerException(string.Join(". ", result.Status.Messages))).ToObjectArray();
+				return new ServerException(string.Join(". ", result.Status.Messages)).ToObjectArray();
 			}
 			
-			return new List<dynamic> {
+			return new object[] {
 				result.RiskFreeZCBonds.OrEmpty().Aggregate(0D, (sum, riskFreeZcBond) => sum + riskFreeZcBond.Value),
-				result.RiskyZCBonds.OrEmpty().Aggregate(0D, (sum, riskyZcBonds) => sum + riskyZcBonds.Value),
+				result.RiskyZCBonds.OrEmpty().Aggregate(0D, (sum, riskyZcBond) => sum + riskyZcBond.Value),
 				result.Underlyings.OrEmpty().Aggregate(0D, (sum, underlying) => sum + underlying.Spot + underlying.Volatility),
 				result.Cash.Value
-			}.ToArray();
+			};
 
 		}
 
@@ -108,11 +108,11 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.OutputBuilders
 				outputRows.GetOrCreate(riskFreeZcBond.Currency).RiskFreeZcBonds = riskFreeZcBond.Value;
 			}
 
-			foreach (var riskyZcBonds in result.RiskyZCBonds.OrEmpty())
+			foreach (var riskyZcBond in result.RiskyZCBonds.OrEmpty())
 			{
-				var key = riskyZcBonds.PublicIds != null ? riskyZcBonds.PublicIds.ToIdWithPrefix() : riskyZcBonds.Issuer;
-				outputRows.GetOrCreate(key).Name = riskyZcBonds.PublicIds?.Name;
-				outputRows.GetOrCreate(key).RiskyZcBonds = riskyZcBonds.Value;
+				var key = riskyZcBond.PublicIds != null ? riskyZcBond.PublicIds.ToIdWithPrefix() : riskyZcBond.Issuer;
+				outputRows.GetOrCreate(key).Name = riskyZcBond.PublicIds?.Name;
+				outputRows.GetOrCreate(key).RiskyZcBonds = riskyZcBond.Value;
 			}
 
 			foreach (var underlying in result.Underlyings.OrEmpty())

@@ -34,7 +34,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
                         Key = Measure,
                         Measure = Measure,
                         MeasureType = (MeasureType?.Name ?? Defaults.MeasureType.Name),
-                        Annualized = Annualized ?? true,
+                        Annualized = Annualized ?? Defaults.Annualized,
                         Sampling = (SamplingFrequency?.Name ?? Defaults.SamplingFrequency.Name),
                         MetricPeriod = MetricPeriod,
                     }

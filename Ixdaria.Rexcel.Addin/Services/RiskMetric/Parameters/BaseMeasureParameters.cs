@@ -1,3 +1,4 @@
+using Ixdaria.Rexcel.Recco2;
 using Ixdaria.Rexcel.Recco2.Enums;
 
 namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
@@ -12,7 +13,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
 
         protected int? GetBatchLimit()
         {
-            return CalculationLevel.IsPositions() ? 100 : (int?) null;
+            return CalculationLevel.IsPositions() ? Recco2Client.PositionsLimit : (int?) null;
         }
     }
 }

@@ -29,12 +29,12 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
         
         public BenchmarkMeasureRequest ToBenchmarkMeasureRequest()
         {
-            int timeHorizon = RiskHorizon ?? 10;
+            int timeHorizon = RiskHorizon ?? Defaults.RiskHorizon;
             var scenarioType = ScenarioType ?? Defaults.ScenarioType;
             var scalingHorizon = ScalingHorizon;
-            var liquidityAdjusted = LiquidityAdjusted ?? false;
-            var confidenceLevel = ConfidenceLevel ?? 0.95;
-            var annualized = Annualized ?? true;
+            var liquidityAdjusted = LiquidityAdjusted ?? Defaults.LiquidityAdjusted;
+            var confidenceLevel = ConfidenceLevel ?? Defaults.ConfidenceLevel;
+            var annualized = Annualized ?? Defaults.Annualized;
                         
             var context = new BenchmarkMeasureContext
             {

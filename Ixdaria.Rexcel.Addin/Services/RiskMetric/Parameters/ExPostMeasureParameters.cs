@@ -35,7 +35,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
                         Key = Measure,
                         Measure = Measure,
                         MeasureType = MeasureType?.Name ?? Defaults.MeasureType.Name,
-                        Annualized = Annualized ?? true	
+                        Annualized = Annualized ?? Defaults.Annualized	
                     }
                 },
                 Dates = new ExPostMeasureContextDates

@@ -1,6 +1,7 @@
 namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
 {
     using System.Collections.Generic;
+    using Recco2;
     using Recco2.Dto;
     using Recco2.Dto.Classification;
 
@@ -10,7 +11,7 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
 
         public IEnumerable<PrcRequest> ToPrcRequests()
         {
-            var portfolios = Resources.BuildMultiplePortfolioWith(Amounts, Currency, AmountScheme, 100);
+            var portfolios = Resources.BuildMultiplePortfolioWith(Amounts, Currency, AmountScheme, Recco2Client.PositionsLimit);
             foreach (var portfolio in portfolios)
             {
                 yield return new PrcRequest

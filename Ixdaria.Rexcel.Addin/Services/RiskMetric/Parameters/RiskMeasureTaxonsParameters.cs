@@ -32,12 +32,12 @@ namespace Ixdaria.Rexcel.Addin.Services.RiskMetric.Parameters
 		{
 			Validate();
 			
-			var riskHorizon = RiskHorizon ?? 10;
+			var riskHorizon = RiskHorizon ?? Defaults.RiskHorizon;
 			var scalingHorizon = ScalingHorizon;
-			var liquidityAdjusted = LiquidityAdjusted ?? false;
-			var confidenceLevel = ConfidenceLevel ?? 0.95;
+			var liquidityAdjusted = LiquidityAdjusted ?? Defaults.LiquidityAdjusted;
+			var confidenceLevel = ConfidenceLevel ?? Defaults.ConfidenceLevel;
 			var scenarioType = ScenarioType ?? Defaults.ScenarioType;
-			var annualized = Annualized ?? true;
+			var annualized = Annualized ?? Defaults.Annualized;
 			var taxons = Taxons ?? new List<List<TaxonItem>>();
 
 			var context = new RiskMeasureTaxonsRequest.RiskMeasureTaxonsContext()

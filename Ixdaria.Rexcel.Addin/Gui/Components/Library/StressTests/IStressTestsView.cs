@@ -6,7 +6,7 @@ namespace Ixdaria.Rexcel.Addin.Gui.Components.Library.StressTests
     public interface IStressTestsView
     {
         /// <summary>
-        /// Event raised to the <see cref="StressTestsController"/> when a stress test has been requested to be openend in details
+        /// Event raised to the <see cref="StressTestsController"/> when a stress test has been requested to be opened in details
         /// </summary>
         event OpenStressTestDetailsEventHandler StressTestDetailsOpened;
 

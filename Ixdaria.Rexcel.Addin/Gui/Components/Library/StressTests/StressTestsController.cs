@@ -22,7 +22,7 @@ namespace Ixdaria.Rexcel.Addin.Gui.Components.Library.StressTests
     private bool _loaded;
     private readonly Dictionary<string, ScenarioGroup> _scenarioGroupLabels;
     private readonly List<ScenarioExtractor> _scenarioIdExtractors;
-    private List<int> _scenarioIdsCache = null;
+    private List<int> _scenarioIdsCache;
 
     public StressTestsController(IStressTestsView stressTestsView, StressTestsService stressTestsService, RecentList recentStressTests)
     {
@@ -106,10 +106,10 @@ namespace Ixdaria.Rexcel.Addin.Gui.Components.Library.StressTests
       }
 
       Worksheet worksheet = (Worksheet)worksheetTarget;
-      foreach (ScenarioExtractor extractor in this._scenarioIdExtractors)
+      foreach (ScenarioExtractor extractor in _scenarioIdExtractors)
       {
         dynamic scenarioId = extractor.TryGetValue(worksheet, cellValue);
-        if (this.IsValidScenario(scenarioId))
+        if (IsValidScenario(scenarioId))
         {
           _stressTestsView.ShowStressTest(scenarioId);
           break;
