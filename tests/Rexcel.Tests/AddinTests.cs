@@ -15,7 +15,7 @@ using static Rexcel.Tests.ApiFixture;
 
 namespace Rexcel.Tests
 {
-    /// <summary>The add-in as Excel loads it: the jobs of issue 3, each through the worksheet functions typed in cells.</summary>
+    /// <summary>The add-in as Excel loads it: each job through the worksheet functions typed in cells.</summary>
     [Collection("api")]
     public class AddinTests
     {

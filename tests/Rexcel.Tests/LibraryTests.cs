@@ -8,7 +8,7 @@ using static Rexcel.Tests.ApiFixture;
 
 namespace Rexcel.Tests
 {
-    /// <summary>Issue 5, job 7: the library pane, through the ribbon's Library button; the pane shows under Xvfb.</summary>
+    /// <summary>The library pane, through the ribbon's Library button; the pane shows under Xvfb.</summary>
     [Collection("api")]
     public class LibraryTests
     {

@@ -29,7 +29,7 @@ using TextBox = System.Windows.Forms.TextBox;
 
 namespace Rexcel.Tests
 {
-    /// <summary>The jobs of the ribbon (issue 5), each through its button as Excel calls it; windows show under Xvfb.</summary>
+    /// <summary>The jobs of the ribbon, each through its button as Excel calls it; windows show under Xvfb.</summary>
     [Collection("api")]
     public class RibbonTests
     {
